@@ -114,7 +114,8 @@ namespace Garvevex.SDRComm
 		DiffD, 
 		DiffE,
 		SDI12,
-		NumSensorTypes
+		NumSensorTypes,
+		Unset = 0xFF	// no sensor type programmed (erased setup byte)
 	};
 
 	public enum EStageIntervals : ushort

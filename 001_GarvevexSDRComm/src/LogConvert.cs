@@ -367,7 +367,7 @@ namespace Garvevex.SDRComm
 						}
 
 						// Put external sensor information here
-						if(setup.SensorType == ESensorTypes.ShaftEncoder)
+						if(setup.SensorType == ESensorTypes.Encoder)
 						{
 							sw.Write(", wheel size");
 							str += ", " + setup.WheelSize;
@@ -389,7 +389,7 @@ namespace Garvevex.SDRComm
 						{
 							if(setup.SecondarySensorEnable)
 							{
-								if(setup.SensorType2 == ESensorTypes.ShaftEncoder)
+								if(setup.SensorType2 == ESensorTypes.Encoder)
 								{
 									sw.Write(", wheel size2");
 									str += ", " + setup.WheelSize2;
@@ -470,7 +470,7 @@ namespace Garvevex.SDRComm
 							else
 								sw.Write("\' date time,");
 						
-							if(setup.DeviceType == EDeviceTypes.StandardLogger)
+							if(setup.DeviceType == EDeviceTypes.SDR)
 							{
 								if(setup.SecondarySensorEnable == false)
 									sw.Write("Stage,units,quality,Discharge,units,quality,Daily Stage,units,quality,Volume,units,quality,Batt Voltage,units,quality,Daily Discharge,units,quality,Events");
@@ -561,6 +561,10 @@ namespace Garvevex.SDRComm
 					}
 					currentLogLine = i;
 				}
+
+				// The last group is still pending when the last record was not exported
+				if(exportToCSV && format == EExportFormats.GROUP_CSV && Array.Exists(groupExport, f => f.Length > 0))
+					WriteGroupEntry(sw);
 			}
 			// Close the binary SDR file
 			br.Close();
@@ -642,7 +646,7 @@ namespace Garvevex.SDRComm
 					break;
 				case ELogEntryTypes.STAGE:
 					fieldIndex = 0;
-					if(setup.DeviceType != EDeviceTypes.StandardLogger)
+					if(setup.DeviceType != EDeviceTypes.SDR)
 						bIsOption = true;
 					break;
 				case ELogEntryTypes.DITCH_LEVEL:
@@ -664,7 +668,7 @@ namespace Garvevex.SDRComm
 
 				case ELogEntryTypes.DAILY_STAGE:
 					fieldIndex = 6;
-					if(setup.DeviceType != EDeviceTypes.StandardLogger)
+					if(setup.DeviceType != EDeviceTypes.SDR)
 						bIsOption = true;
 					break;
 				case ELogEntryTypes.DAILY_DITCH:
@@ -693,7 +697,7 @@ namespace Garvevex.SDRComm
 
 				case ELogEntryTypes.STAGE_TWO:
 					fieldIndex = 18;
-					if((setup.DeviceType != EDeviceTypes.StandardLogger) ||
+					if((setup.DeviceType != EDeviceTypes.SDR) ||
 						(setup.SecondarySensorEnable == false))
 						bIsOption = true;
 					break;
@@ -706,7 +710,7 @@ namespace Garvevex.SDRComm
 
 				case ELogEntryTypes.DAILY_STAGE_TWO:
 					fieldIndex = 21;
-					if((setup.DeviceType != EDeviceTypes.StandardLogger) ||
+					if((setup.DeviceType != EDeviceTypes.SDR) ||
 						(setup.SecondarySensorEnable == false))
 						bIsOption = true;
 					break;

@@ -229,7 +229,7 @@ namespace Garvevex.SDRComm
 			byte[] b = timeFilter;
 
 			// Construct packet to send to the device
-			logSendPacket = new Packet(EOpcodes.DEBUG_LOG_DOWNLOAD);
+			logSendPacket = new Packet(EOpcodes.OPCODE_DOWNLOAD_SDR_LOG);
 			txpacket = new Packet();
 
 			switch(Span)

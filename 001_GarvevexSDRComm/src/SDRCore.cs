@@ -189,7 +189,7 @@ namespace Garvevex.SDRComm
 
     public bool FetchStatus()
     {
-      Packet outPacket = new Packet(EOpcodes.RamdStatusQueryOpcode);
+      Packet outPacket = new Packet(EOpcodes.OPCODE_GET_SDR_STATUS);
       Packet inPacket = new Packet();
       Status status;
 
@@ -217,7 +217,7 @@ namespace Garvevex.SDRComm
 
     public bool UpdateSetupFromDevice()
     {
-      Packet outPacket = new Packet(EOpcodes.RamdGetSetupOpcode);
+      Packet outPacket = new Packet(EOpcodes.OPCODE_GET_SDR_SETUP);
       Packet inPacket = new Packet();
       Setup setup;
 
@@ -250,7 +250,7 @@ namespace Garvevex.SDRComm
 
     public bool FetchSetup(Setup setupFromCaller)
     {
-      Packet outPacket = new Packet(EOpcodes.RamdGetSetupOpcode);
+      Packet outPacket = new Packet(EOpcodes.OPCODE_GET_SDR_SETUP);
       Packet inPacket = new Packet();
       bool parseOk;
 
@@ -276,7 +276,7 @@ namespace Garvevex.SDRComm
 
     public bool SayHello()
     {
-      Packet outPacket = new Packet(EOpcodes.RamdSayHelloOpcode);
+      Packet outPacket = new Packet(EOpcodes.OPCODE_HELLO_SDR);
       Packet inPacket = new Packet();
       
       if (Send(outPacket, inPacket))
@@ -291,7 +291,7 @@ namespace Garvevex.SDRComm
 
     public bool SetTime(DateTime dateTime)
     {
-      Packet outPacket = new Packet(EOpcodes.RamdSetTimeOpcode);
+      Packet outPacket = new Packet(EOpcodes.OPCODE_SET_SDR_TIME);
       Packet inPacket = new Packet();
 
       outPacket.AddTime(dateTime);
@@ -344,7 +344,7 @@ namespace Garvevex.SDRComm
 
     public bool GetVersion(ref string version)
     {
-      Packet outPacket = new Packet(EOpcodes.RamdGetVersionOpcode);
+      Packet outPacket = new Packet(EOpcodes.OPCODE_GET_SDR_VERSION);
       Packet inPacket = new Packet();
 
       if (Send(outPacket, inPacket))
@@ -361,7 +361,7 @@ namespace Garvevex.SDRComm
 
 		public bool SetSetupToDefaults()
 		{
-			Packet outPacket = new Packet(EOpcodes.RamdSetSetupToDefaultsOpcode);
+			Packet outPacket = new Packet(EOpcodes.OPCODE_SET_DEFAULT_SETUP);
 			Packet inPacket = new Packet();
 
 			if ( Send( outPacket, inPacket ) )
@@ -425,9 +425,9 @@ namespace Garvevex.SDRComm
 			Packet inPacket = new Packet();
 
 			if( sensorToCalibrate == 1 )
-				outPacket = new Packet(EOpcodes.RamdSetSensor1CurrentOpcode);
+				outPacket = new Packet(EOpcodes.OPCODE_SET_SDR_STAGE);
 			else
-				outPacket = new Packet(EOpcodes.RamdSetSensor2CurrentOpcode);
+				outPacket = new Packet(EOpcodes.OPCODE_SET_SECONDARY_SENSOR);
 
 			outPacket.AddFloat((float) current);
 
@@ -457,7 +457,7 @@ namespace Garvevex.SDRComm
 
 			if ( SetTime( DateTime.Now ) )
 			{
-				outPacket = new Packet( EOpcodes.RamdSetToFactoryDefaultsOpcode );
+				outPacket = new Packet( EOpcodes.OPCODE_SET_FACTORY_DEFAULTS );
 
 				if ( Send( outPacket, inPacket ) )
 				{
@@ -483,7 +483,7 @@ namespace Garvevex.SDRComm
 			Packet outPacket;
 			Packet inPacket = new Packet();
 
-			outPacket = new Packet( EOpcodes.RamdSetAcceleratedModeOpcode );
+			outPacket = new Packet( EOpcodes.OPCODE_SET_OPERATING_MODE );
 			outPacket.AddUINT16(1);
 
 			if ( Send( outPacket, inPacket ) )
@@ -502,7 +502,7 @@ namespace Garvevex.SDRComm
 			Packet outPacket;
 			Packet inPacket = new Packet();
 
-			outPacket = new Packet( EOpcodes.RamdDeletePasswordProtectionOpcode );
+			outPacket = new Packet( EOpcodes.OPCODE_SET_SDR_PASSWORD );
 
 			if ( Send( outPacket, inPacket ) )
 			{
@@ -520,7 +520,7 @@ namespace Garvevex.SDRComm
 			Packet outPacket;
 			Packet inPacket = new Packet();
 
-			outPacket = new Packet( EOpcodes.RamdSwitchToUpgradeModeOpcode );
+			outPacket = new Packet( EOpcodes.OPCODE_UPGRADE_SDR );
 
 			// We want the port to look for '<' instead of possibly 27
 			// so we send this command directly
@@ -563,7 +563,7 @@ namespace Garvevex.SDRComm
 			Packet outPacket;
 			Packet inPacket = new Packet();
 
-			outPacket = new Packet( EOpcodes.RamdGetAssertsOpcode );
+			outPacket = new Packet( EOpcodes.OPCODE_GET_ASSERTS );
 
 			if ( Send( outPacket, inPacket ) )
 			{
@@ -580,7 +580,7 @@ namespace Garvevex.SDRComm
 			Packet outPacket;
 			Packet inPacket = new Packet();
 
-			outPacket = new Packet( EOpcodes.RamdClearAssertsOpcode );
+			outPacket = new Packet( EOpcodes.OPCODE_CLEAR_ASSERTS );
 
 			return Send(outPacket, inPacket);
 		}
@@ -590,7 +590,7 @@ namespace Garvevex.SDRComm
 			Packet outPacket;
 			Packet inPacket = new Packet();
 
-			outPacket = new Packet( EOpcodes.RamdGateControlOpcode );
+			outPacket = new Packet( EOpcodes.OPCODE_ENABLE_GATE_CONTROL );
 			outPacket.AddBool( bOn );
 
 			return Send( outPacket, inPacket );
@@ -604,7 +604,7 @@ namespace Garvevex.SDRComm
 
 			if( refresh )
 			{
-				Packet outPacket = new Packet( EOpcodes.RamdGetGatePositionOpcode );
+				Packet outPacket = new Packet( EOpcodes.OPCODE_READ_GATE_POSITION );
 				Packet inPacket = new Packet();
 
 				if ( Send( outPacket, inPacket ) )
@@ -635,7 +635,7 @@ namespace Garvevex.SDRComm
 			Packet outPacket;
 			Packet inPacket = new Packet();
 
-			outPacket = new Packet( EOpcodes.RamdSetGatePositionOpcode );
+			outPacket = new Packet( EOpcodes.OPCODE_MOVE_GATE );
 			outPacket.AddFloat( percentOpen );
 
 			return Send( outPacket, inPacket );
@@ -646,7 +646,7 @@ namespace Garvevex.SDRComm
 			Packet outPacket;
 			Packet inPacket = new Packet();
 
-			outPacket = new Packet( EOpcodes.RamdRunRatingTableOperationOpcode );
+			outPacket = new Packet( EOpcodes.OPCODE_DELETE_RTABLE );
 			outPacket.AddUINT8( 0x12 );
 
 			return Send( outPacket, inPacket );
@@ -660,7 +660,7 @@ namespace Garvevex.SDRComm
 
 			for( int i = 0; i < numPairs; i++ )
 			{
-				outPacket = new Packet( EOpcodes.RamdSetRatingTablePairOpcode );
+				outPacket = new Packet( EOpcodes.OPCODE_ADD_RTABLE_ENTRY );
 				inPacket = new Packet();
 
 				outPacket.AddFloat( table[i,0] );
@@ -688,7 +688,7 @@ namespace Garvevex.SDRComm
 			table = null;
 
 			// get the number of pairs
-			outPacket = new Packet( EOpcodes.RamdGetNumberOfRatingPointsOpcode );
+			outPacket = new Packet( EOpcodes.OPCODE_GET_NUM_RTABLE_ENTRIES );
 			inPacket = new Packet();
 
 			if( Send( outPacket, inPacket ) )
@@ -704,7 +704,7 @@ namespace Garvevex.SDRComm
 			// now get all of the pairs
 			for( int i = 0; i < numPairs; i++ )
 			{
-				outPacket = new Packet( EOpcodes.RamdGetRatingTablePairOpcode );
+				outPacket = new Packet( EOpcodes.OPCODE_READ_RTABLE_ENTRY );
 				inPacket = new Packet();
 
 				outPacket.AddUINT8( (byte)i );
@@ -731,7 +731,7 @@ namespace Garvevex.SDRComm
 			Packet outPacket;
 			Packet inPacket = new Packet();
 
-			outPacket = new Packet( EOpcodes.RamdResetVolumeDeliveredOpcode );
+			outPacket = new Packet( EOpcodes.OPCODE_RESET_VOLUME_DELIVERED );
 
 			return Send( outPacket, inPacket );
 		}

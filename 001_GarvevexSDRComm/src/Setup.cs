@@ -213,9 +213,9 @@ namespace Garvevex.SDRComm
 
 		public int Version {get {lock(this) {return version;}} set {lock(this) {version=(byte)value;}} }
 
-		public ERotationDirections RotationDirection
+		public Garvevex.SDRComm.ERotationDirections RotationDirection
 		{
-			get {lock(this) {return (ERotationDirections)rotationDirection;}}
+			get {lock(this) {return (Garvevex.SDRComm.ERotationDirections)rotationDirection;}}
 			set {lock(this) {rotationDirection=(byte)value;}}
 		}
 
@@ -234,9 +234,9 @@ namespace Garvevex.SDRComm
 			}
 		}	
 
-		public EStageUnits StageUnits { get { lock(this) { return (EStageUnits)stageUnits; } } set { lock(this) { stageUnits=(byte)value; } } }
-		public EWheelSizes WheelSize { get { lock(this) { return (EWheelSizes)wheelSize; } } set { lock(this) { wheelSize=(byte)value; } } }
-		public EStageIntervals Interval { get { lock(this) { return (EStageIntervals)stageInterval; } } set { lock(this) { stageInterval=(ushort)value; } } }
+		public Garvevex.SDRComm.EStageUnits StageUnits { get { lock(this) { return (Garvevex.SDRComm.EStageUnits)stageUnits; } } set { lock(this) { stageUnits=(byte)value; } } }
+		public Garvevex.SDRComm.EWheelSizes WheelSize { get { lock(this) { return (Garvevex.SDRComm.EWheelSizes)wheelSize; } } set { lock(this) { wheelSize=(byte)value; } } }
+		public Garvevex.SDRComm.EStageIntervals Interval { get { lock(this) { return (Garvevex.SDRComm.EStageIntervals)stageInterval; } } set { lock(this) { stageInterval=(ushort)value; } } }
 		public string WDID
 		{
 			get {lock(this) {return wdid;}}
@@ -253,16 +253,16 @@ namespace Garvevex.SDRComm
 		}
 
 		public bool DischargeCalcEnabled {get {lock(this) {return enableDischarge;}} set {lock(this) {enableDischarge=value;}}}
-		public EDischargeEquations DischargeEquation {get {lock(this) {return (EDischargeEquations)dischargeEquation;}} set {lock(this) {dischargeEquation=(byte)value;}}}
+		public Garvevex.SDRComm.EDischargeEquations DischargeEquation {get {lock(this) {return (Garvevex.SDRComm.EDischargeEquations)dischargeEquation;}} set {lock(this) {dischargeEquation=(byte)value;}}}
 		public int ParshallFlumeWidth {get {lock(this) {return parshallFlumeThroatWidthInches;}} set {lock(this) {parshallFlumeThroatWidthInches=(ushort)value;}}}
 		public float DischargeCoefficientA {get {lock(this) {return dischargeCoefficientA;}} set {lock(this) {dischargeCoefficientA=(float)value;}}}
 		public float DischargeCoefficientB {get {lock(this) {return dischargeCoefficientB;}} set {lock(this) {dischargeCoefficientB=(float)value;}}}
 		public float GaugeHeightShift {get {lock(this) {return gaugeHeightShift;}} set {lock(this) {gaugeHeightShift=value;}}}
 		public float WeirCoefficient {get {lock(this) {return weirCoefficient;}} set {lock(this) {weirCoefficient=value;}}}
 
-		public EBatteryTypes BatteryType {get {lock(this) {return (EBatteryTypes)batteryType;}} set {lock(this) {batteryType=(ushort)value;}}}
+		public Garvevex.SDRComm.EBatteryTypes BatteryType {get {lock(this) {return (Garvevex.SDRComm.EBatteryTypes)batteryType;}} set {lock(this) {batteryType=(ushort)value;}}}
 		public int StageRightDigits { get { lock(this) { return stageRightDigits; } } set { lock(this) { stageRightDigits = (byte)value; } } }
-		public ESensorTypes SensorType {get {lock(this) {return (ESensorTypes)sensorType;}} set {lock(this) {sensorType=(byte)value;}}}
+		public Garvevex.SDRComm.ESensorTypes SensorType {get {lock(this) {return (Garvevex.SDRComm.ESensorTypes)sensorType;}} set {lock(this) {sensorType=(byte)value;}}}
 		public float Slope { get { lock(this) { return slope; } } set { lock(this) { slope = value; } } }
 		public float Offset { get { lock(this) { return offset; } } set { lock(this) { offset = value; } } }
 		public int AnalogWarmup {get {lock(this) {return analogWarmup;}} set {lock(this) {analogWarmup=(ushort)value;}}}
@@ -271,7 +271,7 @@ namespace Garvevex.SDRComm
 
 		public float MeasuringPoint {get {lock(this) {return measuringPoint;}} set {lock(this) {measuringPoint=value;}}}
 		public float ReferencePoint {get {lock(this) {return referencePoint;}} set {lock(this) {referencePoint=value;}}}
-		public EDeviceTypes DeviceType {get {lock(this) {return(EDeviceTypes)deviceType;}} set {lock(this) {deviceType=(byte)value;}}}
+		public Garvevex.SDRComm.EDeviceTypes DeviceType {get {lock(this) {return(Garvevex.SDRComm.EDeviceTypes)deviceType;}} set {lock(this) {deviceType=(byte)value;}}}
 		public bool LogDailyValues {get {lock(this) {return logDailyValues;}} set {lock(this) {logDailyValues=value;}}}
 		public char SDISensorAddress {get {lock(this) {return Convert.ToChar(sdiSensorAddress);}} set {lock(this) {sdiSensorAddress=Convert.ToByte(value);}}}
 		public bool AutoShutoffEnable {get {lock(this) {return autoShutoffEnable;}} set {lock(this) {autoShutoffEnable=value;}}}
@@ -304,13 +304,13 @@ namespace Garvevex.SDRComm
 		public float TargetLevel {get {lock(this) {return targetLevel;}} set {lock(this) {targetLevel=value;}}}
 		public float TargetDischarge {get {lock(this) {return targetDischarge;}} set {lock(this) {targetDischarge=value;}}}
 		public byte StartupGateHeight {get {lock(this) {return startupGateHeight;}} set {lock(this) {startupGateHeight=(byte)value;}}}
-		public EGateControlFailureActions GateControlFailureAction {get {lock(this) {return(EGateControlFailureActions)gateControlFailureAction;}} set {lock(this) {gateControlFailureAction=(ushort)value;}}}
+		public Garvevex.SDRComm.EGateControlFailureActions GateControlFailureAction {get {lock(this) {return(Garvevex.SDRComm.EGateControlFailureActions)gateControlFailureAction;}} set {lock(this) {gateControlFailureAction=(ushort)value;}}}
 		public byte SDISensorParam {get {lock(this) {return sdiSensorParam;}} set {lock(this) {sdiSensorParam=value;}}}
 		public int SensorAveragingTime {get {lock(this) {return sensorAveragingTime;}} set {lock(this) {sensorAveragingTime=value;}}}
 		public bool SecondarySensorEnable {get {lock(this) {return secondarySensorEnable;}} set {lock(this) {secondarySensorEnable=value;}}}
-		public ERotationDirections RotationDirection2
+		public Garvevex.SDRComm.ERotationDirections RotationDirection2
 		{
-			get {lock(this) {return (ERotationDirections)rotationDirection2;}}
+			get {lock(this) {return (Garvevex.SDRComm.ERotationDirections)rotationDirection2;}}
 			set {lock(this) {rotationDirection2=(byte)value;}}
 		}
 		public int AnalogWarmup2 {get {lock(this) {return analogWarmup2;}} set {lock(this) {analogWarmup2=(ushort)value;}}}
@@ -333,13 +333,13 @@ namespace Garvevex.SDRComm
 			}
 		}
 		
-		public EWheelSizes WheelSize2 { get { lock(this) { return (EWheelSizes)wheelSize2; } } set { lock(this) { wheelSize2=(byte)value; } } }
-		public ESensorTypes SensorType2 {get {lock(this) {return (ESensorTypes)sensorType2;}} set {lock(this) {sensorType2=(byte)value;}}}
+		public Garvevex.SDRComm.EWheelSizes WheelSize2 { get { lock(this) { return (Garvevex.SDRComm.EWheelSizes)wheelSize2; } } set { lock(this) { wheelSize2=(byte)value; } } }
+		public Garvevex.SDRComm.ESensorTypes SensorType2 {get {lock(this) {return (Garvevex.SDRComm.ESensorTypes)sensorType2;}} set {lock(this) {sensorType2=(byte)value;}}}
 		public byte SDISensorParam2 {get {lock(this) {return sdiSensorParam2;}} set {lock(this) {sdiSensorParam2=value;}}}
 		public char SDISensorAddress2 {get {lock(this) {return Convert.ToChar(sdiSensorAddress2);}} set {lock(this) {sdiSensorAddress2=Convert.ToByte(value);}}}
 		public bool RepeatDaily {get {lock(this) {return repeatDaily;}} set {lock(this) {repeatDaily=value;}}}
 		public bool FixedGateArea {get {lock(this) {return fixedGateArea;}} set {lock(this) {fixedGateArea=value;}}}
-		public ERatingTableTypes RatingTableType { get { lock(this) { return (ERatingTableTypes)ratingTableType; } } set { lock(this) { ratingTableType = (byte)(ushort)value; } } }
+		public Garvevex.SDRComm.ERatingTableTypes RatingTableType { get { lock(this) { return (Garvevex.SDRComm.ERatingTableTypes)ratingTableType; } } set { lock(this) { ratingTableType = (byte)(ushort)value; } } }
 		public float WheelCircumference1 { get { lock(this) { return wheelCircumference1; } } set { lock(this) { wheelCircumference1 = (float)value; } } }
 		public float WheelCircumference2 { get { lock(this) { return wheelCircumference2; } } set { lock(this) { wheelCircumference2 = (float)value; } } }
 
@@ -504,7 +504,7 @@ namespace Garvevex.SDRComm
 		{
 			lock(this)
 			{
-				Garvevex.SCP.Packet packet=new Garvevex.SCP.Packet(Garvevex.SCP.EOpcodes.SETUP_SET);
+				Garvevex.SCP.Packet packet=new Garvevex.SCP.Packet(Garvevex.SCP.EOpcodes.OPCODE_SET_SDR_SETUP);
 				packet.AddUINT16(validityTag);
 				packet.AddUINT8(version);
 				packet.AddUINT8(rotationDirection);

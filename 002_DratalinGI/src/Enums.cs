@@ -14,7 +14,9 @@ namespace Dratalin.GI
         /// <summary>
         /// not used yet...
         /// </summary>
-        Show
+        Show,
+        Both,
+        HorizontalAndHughEdges
     }
 
     /// <summary>
@@ -72,20 +74,26 @@ namespace Dratalin.GI
         /// <summary>
         /// draw your own custom symbol
         /// </summary>
-        Custom
+        Custom,
+        /// <summary>
+        /// draw no symbol at the data points
+        /// </summary>
+        NoSymbol
     }
 
     public enum LegendSymbol
     {
         Circle,
-        Square
+        Square,
+        Lines
     }
 	
     public enum LegendPlacement
     {
         Bottom, 
         Right,    
-        Left
+        Left,
+        Top
     }
 	
     public enum AxisPlacement
@@ -107,7 +115,7 @@ namespace Dratalin.GI
     public enum LabelFormat
     {
         /// <summary>
-        /// no formatting applied
+        /// numeric labels with LabelPrecision digits after the point
         /// </summary>
         Default,	
         /// <summary>

@@ -1,5 +1,5 @@
 /*
- * Draws a key of colored symbols with series labels below, left or right of the plot. Draw carves
+ * Draws a key of colored symbols with series labels above, below, left or right of the plot. Draw carves
  * the legend's space out of the caller's rectangle and keeps it in LegendRectangle. The labels,
  * their visibility and the series colors are set from inside the assembly and read by index
  * together.
@@ -150,8 +150,8 @@ namespace Dratalin.GI{
       int numRows = 0;
 
       // right place vertically, 
-      if(m_Location == Dratalin.GI.LegendPlacement.Bottom){
-        // Below the plot, as many columns as fit are used, at least one. With rc.Width 500,
+      if(m_Location == Dratalin.GI.LegendPlacement.Bottom || m_Location == Dratalin.GI.LegendPlacement.Top){
+        // Above or below the plot, as many columns as fit are used, at least one. With rc.Width 500,
         // colWidth 120 and 6 labels, that gives 4 columns and 2 rows. The side placements use one
         // column.
         numCols = Math.Max(1, rc.Width/colWidth);
@@ -164,13 +164,18 @@ namespace Dratalin.GI{
 
       // Each row is at least 12 pixels tall so the 8-pixel symbol keeps a margin.
       int squareSize = 4 + Math.Max(8, rowHeight);
-      // Bottom shrinks rc's height and puts the legend under it. Left takes a strip and shifts rc
-      // right. Right takes a strip at the far edge and narrows rc by colWidth + 8. Any other
-      // placement leaves rc and the old legend rectangle as they were.
+      // Bottom shrinks rc's height and puts the legend under it; Top puts it above and moves rc's
+      // top down. Left takes a strip and shifts rc right. Right takes a strip at the far edge and
+      // narrows rc by colWidth + 8.
       switch(m_Location){
         case LegendPlacement.Bottom:
           rc.Height -= numRows * squareSize + 4;
           m_legendRectangle = new Rectangle(rc.X, rc.Y + rc.Height+4, rc.Width, numRows * squareSize + 2);
+          break;
+        case LegendPlacement.Top:
+          m_legendRectangle = new Rectangle(rc.X, rc.Y, rc.Width, numRows * squareSize + 2);
+          rc.Y += numRows * squareSize + 4;
+          rc.Height -= numRows * squareSize + 4;
           break;
         case LegendPlacement.Left:
           m_legendRectangle = new Rectangle(rc.X, rc.Y, colWidth, rc.Height);
@@ -208,6 +213,10 @@ namespace Dratalin.GI{
         if(m_LegendSymbol == Dratalin.GI.LegendSymbol.Square){
           g.FillRectangle(new SolidBrush(m_SeriesColors[i]), rx,ry,8,8);
           g.DrawRectangle(penBlack, rx, ry, 8, 8);
+        }else if(m_LegendSymbol == Dratalin.GI.LegendSymbol.Lines){
+          Pen linePen = new Pen(m_SeriesColors[i], 2);
+          g.DrawLine(linePen, rx, ry+4, rx+8, ry+4);
+          linePen.Dispose();
         }else{
           g.FillEllipse(new SolidBrush(m_SeriesColors[i]), rx,ry,8,8);
           g.DrawEllipse(penBlack, rx, ry, 8, 8);

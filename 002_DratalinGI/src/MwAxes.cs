@@ -648,7 +648,7 @@ namespace Dratalin.GI
 		{
 			if(m_maxValue <= m_minValue)
 				return;
-			if(m_labelFormat == LabelFormat.Decimal)
+			if(m_labelFormat == LabelFormat.Default)
 			{
 				string lStr;
 
