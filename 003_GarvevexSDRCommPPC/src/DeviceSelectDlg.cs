@@ -56,7 +56,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnOk.Location = new System.Drawing.Point(44, 128);
 			this.btnOk.Name = "btnOk";
-			this.btnOk.Size = new System.Drawing.Size(72, 20);
+			this.btnOk.Size = new System.Drawing.Size(72, 22);
 			this.btnOk.TabIndex = 3;
 			this.btnOk.Text = "Ok";
 			this.btnOk.Click += new System.EventHandler(this.OnBtnOk);
@@ -80,7 +80,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnCancel.Location = new System.Drawing.Point(124, 128);
 			this.btnCancel.Name = "btnCancel";
-			this.btnCancel.Size = new System.Drawing.Size(72, 20);
+			this.btnCancel.Size = new System.Drawing.Size(72, 22);
 			this.btnCancel.TabIndex = 0;
 			this.btnCancel.Text = "Cancel";
 			this.btnCancel.Click += new System.EventHandler(this.OnBtnCancel);

@@ -19,14 +19,14 @@ namespace Garvevex.SDRCommPPC
 		/// download is written here directly.
 		/// </summary>
 		public string FileName = Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\log.csv";
-		public EDownloadSpans Span = EDownloadSpans.All;
+		public EDownloadSpans Span = EDownloadSpans.WHOLE_LOG;
 		public System.DateTime StartTime = new System.DateTime(0);
 		public System.DateTime EndTime = new System.DateTime(0);
 		public bool RealDownload = true;
 
-		public EDownloadContents Content = EDownloadContents.Data;
+		public EDownloadContents Content = EDownloadContents.DATA;
 		public bool ExportToCSV = true;
-		public EExportFormats Format = EExportFormats.CSV;
+		public EExportFormats Format = EExportFormats.GROUP_CSV;
 		public bool SeparateDateTime = false;
 		public bool ConvertToLogEntryCollection = true;
 
@@ -81,7 +81,7 @@ namespace Garvevex.SDRCommPPC
 
 			this.btnCancel.Location = new System.Drawing.Point(84, 152);
 			this.btnCancel.Name = "btnCancel";
-			this.btnCancel.Size = new System.Drawing.Size(72, 20);
+			this.btnCancel.Size = new System.Drawing.Size(72, 22);
 			this.btnCancel.TabIndex = 2;
 			this.btnCancel.Text = "Cancel";
 

@@ -5,6 +5,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Data;
 using System.Diagnostics;
+using Microsoft.Win32;
 
 using Garvevex.SDRComm;
 
@@ -187,7 +188,7 @@ namespace Garvevex.SDRCommPPC
             // 
             btnCancel.Location = new System.Drawing.Point(124, 248);
             btnCancel.Name = "btnCancel";
-            btnCancel.Size = new System.Drawing.Size(72, 20);
+            btnCancel.Size = new System.Drawing.Size(72, 22);
             btnCancel.TabIndex = 18;
             btnCancel.Text = "Cancel";
             btnCancel.Click += new System.EventHandler(this.OnBtnCancel);
@@ -262,7 +263,7 @@ namespace Garvevex.SDRCommPPC
             // 
             btnDownload.Location = new System.Drawing.Point(44, 248);
             btnDownload.Name = "btnDownload";
-            btnDownload.Size = new System.Drawing.Size(72, 20);
+            btnDownload.Size = new System.Drawing.Size(72, 22);
             btnDownload.TabIndex = 10;
             btnDownload.Text = "Download";
             btnDownload.Click += new System.EventHandler(this.OnBtnDownload);
@@ -289,7 +290,7 @@ namespace Garvevex.SDRCommPPC
             // 
             btnBrowse.Location = new System.Drawing.Point(208, 76);
             btnBrowse.Name = "btnBrowse";
-            btnBrowse.Size = new System.Drawing.Size(28, 20);
+            btnBrowse.Size = new System.Drawing.Size(28, 22);
             btnBrowse.TabIndex = 7;
             btnBrowse.Text = "...";
             btnBrowse.Click += new System.EventHandler(this.OnBtnBrowse);
@@ -386,6 +387,13 @@ namespace Garvevex.SDRCommPPC
             this.ResumeLayout(false);
         }
         #endregion
+
+        protected override void OnLoad(EventArgs e)
+        {
+            // Mono takes a desktop menu bar out of the client size set before the window existed
+            ClientSize = new Size(240, 268);
+            base.OnLoad(e);
+        }
 
         private void OnBtnCancel(object sender, System.EventArgs e)
         {
@@ -492,31 +500,31 @@ namespace Garvevex.SDRCommPPC
             switch (cbDownload.SelectedIndex)
             {
                 case 0:
-                    downloadLogDlg.Span = EDownloadSpans.Since;
+                    downloadLogDlg.Span = EDownloadSpans.SINCE_LAST;
                     break;
                 case 2:
-                    downloadLogDlg.Span         = EDownloadSpans.StartEnd;
+                    downloadLogDlg.Span         = EDownloadSpans.START_TIME_TO_END_TIME;
                     downloadLogDlg.StartTime    = dtpStartTime.Value;
                     downloadLogDlg.EndTime      = dtpEndTime.Value;
                     break;
                 case 3:
-                    downloadLogDlg.Span      = EDownloadSpans.StartNow;
+                    downloadLogDlg.Span      = EDownloadSpans.START_TIME_TO_END_LOG;
                     downloadLogDlg.StartTime = dtpStartTime.Value;
                     break;
                 case 4:
-                    downloadLogDlg.Span    = EDownloadSpans.NowEnd;
+                    downloadLogDlg.Span    = EDownloadSpans.START_LOG_TO_END_TIME;
                     downloadLogDlg.EndTime = dtpEndTime.Value;
                     break;
                 case 5:
-                    downloadLogDlg.Span      = EDownloadSpans.StartNow;
+                    downloadLogDlg.Span      = EDownloadSpans.START_TIME_TO_END_LOG;
                     downloadLogDlg.StartTime = DateTime.Now - sdrCore.Status.TimeDelta - new TimeSpan(7, 0, 0, 0);
                     break;
                 case 6:
-                    downloadLogDlg.Span      = EDownloadSpans.StartNow;
+                    downloadLogDlg.Span      = EDownloadSpans.START_TIME_TO_END_LOG;
                     downloadLogDlg.StartTime = DateTime.Now - sdrCore.Status.TimeDelta - new TimeSpan(30, 0, 0, 0);
                     break;
                 case 7:
-                    downloadLogDlg.Span      = EDownloadSpans.StartNow;
+                    downloadLogDlg.Span      = EDownloadSpans.START_TIME_TO_END_LOG;
 
                     int year = (DateTime.Now - sdrCore.Status.TimeDelta).Year;
 
@@ -524,7 +532,7 @@ namespace Garvevex.SDRCommPPC
                     break;
 
                 default:
-                    downloadLogDlg.Span     = EDownloadSpans.All;
+                    downloadLogDlg.Span     = EDownloadSpans.WHOLE_LOG;
                     break;
             }
 

@@ -55,7 +55,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnOk.Location = new System.Drawing.Point(44, 128);
 			this.btnOk.Name = "btnOk";
-			this.btnOk.Size = new System.Drawing.Size(72, 20);
+			this.btnOk.Size = new System.Drawing.Size(72, 22);
 			this.btnOk.TabIndex = 3;
 			this.btnOk.Text = "Ok";
 			this.btnOk.Click += new System.EventHandler(this.OnOk);
@@ -72,7 +72,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnCancel.Location = new System.Drawing.Point(124, 128);
 			this.btnCancel.Name = "btnCancel";
-			this.btnCancel.Size = new System.Drawing.Size(72, 20);
+			this.btnCancel.Size = new System.Drawing.Size(72, 22);
 			this.btnCancel.TabIndex = 1;
 			this.btnCancel.Text = "Cancel";
 			this.btnCancel.Click += new System.EventHandler(this.OnCancel);

@@ -86,12 +86,12 @@ namespace Garvevex.SDRCommPPC
       this.gr.Size = new System.Drawing.Size(230, 200);
       this.gr.TabIndex = 5;
       this.gr.Title = new Dratalin.GI.Title(true, "", new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular), System.Drawing.Color.Black);
-      this.gr.XAxis = new Dratalin.GI.XAxis(632482109036941606, 632482115036941606, new System.DateTime(2005, 4, 4, 11, 28, 23, 694), new System.DateTime(2005, 4, 4, 11, 38, 23, 694), 4, 4, System.Drawing.Color.Red, System.Drawing.Color.Black, System.Drawing.Color.Black, System.Drawing.Color.Black, new System.Drawing.Font("Arial Narrow", 8.25F, System.Drawing.FontStyle.Regular), new System.Drawing.Font("Arial Narrow", 8.25F, System.Drawing.FontStyle.Regular), 1, "", "MM/dd HH:mm", Dratalin.GI.LabelFormat.DateTime, Dratalin.GI.AxisType.Linear, true, false);
+      this.gr.XAxis = new Dratalin.GI.XAxis(632482109036941606, 632482115036941606, new System.DateTime(2005, 4, 4, 11, 28, 23, 694), new System.DateTime(2005, 4, 4, 11, 38, 23, 694), 4, 4, System.Drawing.Color.Red, System.Drawing.Color.Black, System.Drawing.Color.Black, System.Drawing.Color.Black, new System.Drawing.Font("Arial Narrow", 8.25F, System.Drawing.FontStyle.Regular), new System.Drawing.Font("Arial Narrow", 8.25F, System.Drawing.FontStyle.Regular), 1, "", "MM/dd HH:mm", Dratalin.GI.LabelFormat.DateTime, Dratalin.GI.AxisType.Normal, true, false);
       this.gr.XAxisScrollbar = new Dratalin.GI.AxisScrollbar(Dratalin.GI.ScrollMode.Both, 0, 10);
       this.gr.XLabels = null;
-      this.gr.YLeftAxis = new Dratalin.GI.YAxis(0, 10, new System.DateTime(2005, 4, 4, 11, 28, 23, 694), new System.DateTime(2005, 4, 4, 11, 38, 23, 694), 4, 4, System.Drawing.Color.Red, System.Drawing.Color.Black, System.Drawing.Color.Black, System.Drawing.Color.Black, new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular), new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular), 1, "", "h:mm:ss", Dratalin.GI.LabelFormat.Standard, Dratalin.GI.AxisType.Linear, true, Dratalin.GI.AxisPlacement.Left);
+      this.gr.YLeftAxis = new Dratalin.GI.YAxis(0, 10, new System.DateTime(2005, 4, 4, 11, 28, 23, 694), new System.DateTime(2005, 4, 4, 11, 38, 23, 694), 4, 4, System.Drawing.Color.Red, System.Drawing.Color.Black, System.Drawing.Color.Black, System.Drawing.Color.Black, new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular), new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular), 1, "", "h:mm:ss", Dratalin.GI.LabelFormat.Default, Dratalin.GI.AxisType.Normal, true, Dratalin.GI.AxisPlacement.Left);
       this.gr.YLeftAxisScrollbar = new Dratalin.GI.AxisScrollbar(Dratalin.GI.ScrollMode.HorizontalAndHughEdges, 0, 10);
-      this.gr.YRightAxis = new Dratalin.GI.YAxis(0, 10, new System.DateTime(2005, 4, 4, 11, 28, 23, 694), new System.DateTime(2005, 4, 4, 11, 38, 23, 694), 4, 4, System.Drawing.Color.Red, System.Drawing.Color.Black, System.Drawing.Color.Black, System.Drawing.Color.Black, new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular), new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular), 1, "", "h:mm:ss", Dratalin.GI.LabelFormat.Standard, Dratalin.GI.AxisType.Linear, false, Dratalin.GI.AxisPlacement.Right);
+      this.gr.YRightAxis = new Dratalin.GI.YAxis(0, 10, new System.DateTime(2005, 4, 4, 11, 28, 23, 694), new System.DateTime(2005, 4, 4, 11, 38, 23, 694), 4, 4, System.Drawing.Color.Red, System.Drawing.Color.Black, System.Drawing.Color.Black, System.Drawing.Color.Black, new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular), new System.Drawing.Font("Arial", 8F, System.Drawing.FontStyle.Regular), 1, "", "h:mm:ss", Dratalin.GI.LabelFormat.Default, Dratalin.GI.AxisType.Normal, false, Dratalin.GI.AxisPlacement.Right);
       this.gr.YRightAxisScrollbar = new Dratalin.GI.AxisScrollbar(Dratalin.GI.ScrollMode.Both, 0, 10);
       // 
       // cbSeries
@@ -119,7 +119,7 @@ namespace Garvevex.SDRCommPPC
       // 
       this.btnZoomOut.Location = new System.Drawing.Point(24, 240);
       this.btnZoomOut.Name = "btnZoomOut";
-      this.btnZoomOut.Size = new System.Drawing.Size(92, 20);
+      this.btnZoomOut.Size = new System.Drawing.Size(92, 22);
       this.btnZoomOut.TabIndex = 2;
       this.btnZoomOut.Text = "Zoom Out";
       this.btnZoomOut.Click += new System.EventHandler(this.OnBtnZoomOut);
@@ -128,7 +128,7 @@ namespace Garvevex.SDRCommPPC
       // 
       this.btnZoomNormal.Location = new System.Drawing.Point(124, 240);
       this.btnZoomNormal.Name = "btnZoomNormal";
-      this.btnZoomNormal.Size = new System.Drawing.Size(92, 20);
+      this.btnZoomNormal.Size = new System.Drawing.Size(92, 22);
       this.btnZoomNormal.TabIndex = 1;
       this.btnZoomNormal.Text = "Zoom Normal";
       this.btnZoomNormal.Click += new System.EventHandler(this.OnBtnZoomNormal);
@@ -181,21 +181,21 @@ namespace Garvevex.SDRCommPPC
       // Clears any zoom left from the previous series so the new data starts at full extent.
       gr.ZoomNormal();
 
-      ELogEntryTypes lft = ELogEntryTypes.Stage;
+      ELogEntryTypes lft = ELogEntryTypes.STAGE;
 
       // The index order must match the items added in InitializeComponent; the Volume item draws
-      // RainFall entries, and an index of -1 keeps the Stage default.
+      // DAILY_VOLUME entries, and an index of -1 keeps the Stage default.
       switch (cbSeries.SelectedIndex)
       {
-        case 0 : lft = ELogEntryTypes.Stage;
+        case 0 : lft = ELogEntryTypes.STAGE;
           gr.Title.Text = "Stage"; break;
-        case 1 : lft = ELogEntryTypes.DailyStage;
+        case 1 : lft = ELogEntryTypes.DAILY_STAGE;
           gr.Title.Text = "Daily Stage"; break;
-        case 2 : lft = ELogEntryTypes.Discharge;
+        case 2 : lft = ELogEntryTypes.DISCHARGE;
           gr.Title.Text = "Discharge"; break;
-        case 3 : lft = ELogEntryTypes.RainFall;
+        case 3 : lft = ELogEntryTypes.DAILY_VOLUME;
           gr.Title.Text = "Volume"; break;
-        case 4 : lft = ELogEntryTypes.BatteryVoltage;
+        case 4 : lft = ELogEntryTypes.BATTERY_VOLTAGE;
           gr.Title.Text = "Battery Voltage"; break;
       }
 

@@ -6,7 +6,6 @@ using System.Threading;
 using Microsoft.WindowsCE.Forms;
 using Microsoft.Win32;
 using System.IO;
-using SCP;
 
 using Garvevex.SDRComm;
 
@@ -778,7 +777,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnMoreSetup.Location = new System.Drawing.Point(76, 176);
 			this.btnMoreSetup.Name = "btnMoreSetup";
-			this.btnMoreSetup.Size = new System.Drawing.Size(80, 20);
+			this.btnMoreSetup.Size = new System.Drawing.Size(80, 22);
 			this.btnMoreSetup.TabIndex = 5;
 			this.btnMoreSetup.Text = "More...";
 			this.btnMoreSetup.Click += new System.EventHandler(this.OnBtnMoreSetup);
@@ -818,7 +817,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnGetSetup1.Location = new System.Drawing.Point(152, 224);
 			this.btnGetSetup1.Name = "btnGetSetup1";
-			this.btnGetSetup1.Size = new System.Drawing.Size(80, 20);
+			this.btnGetSetup1.Size = new System.Drawing.Size(80, 22);
 			this.btnGetSetup1.TabIndex = 10;
 			this.btnGetSetup1.Text = "Get Setup";
 			this.btnGetSetup1.Click += new System.EventHandler(this.OnGetSetup);
@@ -827,7 +826,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnSendSetup1.Location = new System.Drawing.Point(152, 200);
 			this.btnSendSetup1.Name = "btnSendSetup1";
-			this.btnSendSetup1.Size = new System.Drawing.Size(80, 20);
+			this.btnSendSetup1.Size = new System.Drawing.Size(80, 22);
 			this.btnSendSetup1.TabIndex = 11;
 			this.btnSendSetup1.Text = "Send Setup";
 			this.btnSendSetup1.Click += new System.EventHandler(this.OnSendSetup);
@@ -939,7 +938,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnMoreDischarge.Location = new System.Drawing.Point(80, 176);
 			this.btnMoreDischarge.Name = "btnMoreDischarge";
-			this.btnMoreDischarge.Size = new System.Drawing.Size(72, 20);
+			this.btnMoreDischarge.Size = new System.Drawing.Size(72, 22);
 			this.btnMoreDischarge.TabIndex = 2;
 			this.btnMoreDischarge.Text = "More...";
 			this.btnMoreDischarge.Click += new System.EventHandler(this.OnBtnMoreDischarge);
@@ -1039,7 +1038,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnGetSetup2.Location = new System.Drawing.Point(152, 224);
 			this.btnGetSetup2.Name = "btnGetSetup2";
-			this.btnGetSetup2.Size = new System.Drawing.Size(80, 20);
+			this.btnGetSetup2.Size = new System.Drawing.Size(80, 22);
 			this.btnGetSetup2.TabIndex = 14;
 			this.btnGetSetup2.Text = "Get Setup";
 			this.btnGetSetup2.Click += new System.EventHandler(this.OnGetSetup);
@@ -1048,7 +1047,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnSendSetup2.Location = new System.Drawing.Point(152, 200);
 			this.btnSendSetup2.Name = "btnSendSetup2";
-			this.btnSendSetup2.Size = new System.Drawing.Size(80, 20);
+			this.btnSendSetup2.Size = new System.Drawing.Size(80, 22);
 			this.btnSendSetup2.TabIndex = 15;
 			this.btnSendSetup2.Text = "Send Setup";
 			this.btnSendSetup2.Click += new System.EventHandler(this.OnSendSetup);
@@ -1131,7 +1130,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnMoreDitchMaster.Location = new System.Drawing.Point(80, 176);
 			this.btnMoreDitchMaster.Name = "btnMoreDitchMaster";
-			this.btnMoreDitchMaster.Size = new System.Drawing.Size(72, 20);
+			this.btnMoreDitchMaster.Size = new System.Drawing.Size(72, 22);
 			this.btnMoreDitchMaster.TabIndex = 2;
 			this.btnMoreDitchMaster.Text = "More...";
 			this.btnMoreDitchMaster.Click += new System.EventHandler(this.OnBtnMoreDitchMaster);
@@ -1261,7 +1260,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnGetSetup3.Location = new System.Drawing.Point(152, 224);
 			this.btnGetSetup3.Name = "btnGetSetup3";
-			this.btnGetSetup3.Size = new System.Drawing.Size(80, 20);
+			this.btnGetSetup3.Size = new System.Drawing.Size(80, 22);
 			this.btnGetSetup3.TabIndex = 17;
 			this.btnGetSetup3.Text = "Get Setup";
 			this.btnGetSetup3.Click += new System.EventHandler(this.OnGetSetup);
@@ -1270,7 +1269,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnSendSetup3.Location = new System.Drawing.Point(152, 200);
 			this.btnSendSetup3.Name = "btnSendSetup3";
-			this.btnSendSetup3.Size = new System.Drawing.Size(80, 20);
+			this.btnSendSetup3.Size = new System.Drawing.Size(80, 22);
 			this.btnSendSetup3.TabIndex = 18;
 			this.btnSendSetup3.Text = "Send Setup";
 			this.btnSendSetup3.Click += new System.EventHandler(this.OnSendSetup);
@@ -1293,7 +1292,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnMore.Location = new System.Drawing.Point(4, 196);
 			this.btnMore.Name = "btnMore";
-			this.btnMore.Size = new System.Drawing.Size(72, 20);
+			this.btnMore.Size = new System.Drawing.Size(72, 22);
 			this.btnMore.TabIndex = 0;
 			this.btnMore.Text = "More...";
 			this.btnMore.Click += new System.EventHandler(this.OnBtnMore);
@@ -1302,7 +1301,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnGraph.Location = new System.Drawing.Point(156, 220);
 			this.btnGraph.Name = "btnGraph";
-			this.btnGraph.Size = new System.Drawing.Size(72, 20);
+			this.btnGraph.Size = new System.Drawing.Size(72, 22);
 			this.btnGraph.TabIndex = 1;
 			this.btnGraph.Text = "Graph";
 			this.btnGraph.Click += new System.EventHandler(this.OnBtnGraph);
@@ -1311,7 +1310,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnDownload.Location = new System.Drawing.Point(80, 220);
 			this.btnDownload.Name = "btnDownload";
-			this.btnDownload.Size = new System.Drawing.Size(72, 20);
+			this.btnDownload.Size = new System.Drawing.Size(72, 22);
 			this.btnDownload.TabIndex = 2;
 			this.btnDownload.Text = "Download";
 			this.btnDownload.Click += new System.EventHandler(this.OnBtnDownload);
@@ -1378,7 +1377,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnRefreshData.Location = new System.Drawing.Point(4, 220);
 			this.btnRefreshData.Name = "btnRefreshData";
-			this.btnRefreshData.Size = new System.Drawing.Size(72, 20);
+			this.btnRefreshData.Size = new System.Drawing.Size(72, 22);
 			this.btnRefreshData.TabIndex = 6;
 			this.btnRefreshData.Text = "Refresh";
 			this.btnRefreshData.Click += new System.EventHandler(this.OnBtnRefreshData);
@@ -1399,7 +1398,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnClearAsserts.Location = new System.Drawing.Point(120, 156);
 			this.btnClearAsserts.Name = "btnClearAsserts";
-			this.btnClearAsserts.Size = new System.Drawing.Size(92, 20);
+			this.btnClearAsserts.Size = new System.Drawing.Size(92, 22);
 			this.btnClearAsserts.TabIndex = 0;
 			this.btnClearAsserts.Text = "Clear Status";
 			this.btnClearAsserts.Click += new System.EventHandler(this.OnBtnClearAsserts);
@@ -1408,7 +1407,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnGetAsserts.Location = new System.Drawing.Point(20, 156);
 			this.btnGetAsserts.Name = "btnGetAsserts";
-			this.btnGetAsserts.Size = new System.Drawing.Size(92, 20);
+			this.btnGetAsserts.Size = new System.Drawing.Size(92, 22);
 			this.btnGetAsserts.TabIndex = 1;
 			this.btnGetAsserts.Text = "Get Status";
 			this.btnGetAsserts.Click += new System.EventHandler(this.OnBtnGetAsserts);
@@ -1426,7 +1425,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnSetAcceleratedMode.Location = new System.Drawing.Point(40, 216);
 			this.btnSetAcceleratedMode.Name = "btnSetAcceleratedMode";
-			this.btnSetAcceleratedMode.Size = new System.Drawing.Size(153, 20);
+			this.btnSetAcceleratedMode.Size = new System.Drawing.Size(153, 22);
 			this.btnSetAcceleratedMode.TabIndex = 3;
 			this.btnSetAcceleratedMode.Text = "Set Accelerated Mode";
 			this.btnSetAcceleratedMode.Click += new System.EventHandler(this.OnBtnSetAcceleratedMode);
@@ -1435,7 +1434,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnSetToFactoryDefaults.Location = new System.Drawing.Point(40, 188);
 			this.btnSetToFactoryDefaults.Name = "btnSetToFactoryDefaults";
-			this.btnSetToFactoryDefaults.Size = new System.Drawing.Size(153, 20);
+			this.btnSetToFactoryDefaults.Size = new System.Drawing.Size(153, 22);
 			this.btnSetToFactoryDefaults.TabIndex = 4;
 			this.btnSetToFactoryDefaults.Text = "Set to Factory Defaults";
 			this.btnSetToFactoryDefaults.Click += new System.EventHandler(this.OnBtnSetToFactoryDefaults);
@@ -1472,7 +1471,22 @@ namespace Garvevex.SDRCommPPC
 		}
 		#endregion
 
-		static private System.Resources.ResourceManager rm = new System.Resources.ResourceManager(typeof(ImageForm));
+		static private System.Resources.ResourceManager rm = new ImageResources();
+
+		// Hands out one object per image name, so that a picture box's image can be compared with them
+		private class ImageResources : System.Resources.ResourceManager
+		{
+			private System.Collections.Hashtable images = new System.Collections.Hashtable();
+
+			public ImageResources() : base(typeof(ImageForm)) {}
+
+			public override object GetObject(string name)
+			{
+				if (!images.ContainsKey(name))
+					images[name] = base.GetObject(name);
+				return images[name];
+			}
+		}
 
 		static void Main()
 		{
@@ -1650,6 +1664,9 @@ namespace Garvevex.SDRCommPPC
 
 		private void OnLoad(object sender, System.EventArgs e)
 		{
+			// Mono takes a desktop menu bar out of the client size set before the window existed
+			ClientSize = new Size(240, 268);
+
 			ShowHideStatusControls();
 			SetStatusToDisconnected();
 
@@ -1679,6 +1696,13 @@ namespace Garvevex.SDRCommPPC
 			threadBackgroundUpdate.Start();
 
 			timer1.Enabled = true;
+		}
+
+		// Closing validates every child under Mono, the setup fields of hidden tabs too; Windows
+		// validates only the active control
+		public override bool ValidateChildren()
+		{
+			return Validate();
 		}
 
 		private void OnClosing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -1816,12 +1840,15 @@ namespace Garvevex.SDRCommPPC
 
 		private void ShowHideStatusControls()
 		{
-			bool isStation = sdrCore.Status.DeviceType == EDeviceTypes.Station;
+			bool isStation = sdrCore.Status.DeviceType == EDeviceTypes.SDR;
 			bool isDitch = sdrCore.Status.DeviceType == EDeviceTypes.DitchMaster;
 
 			// Add or remove diagnostics tab
 			tabControl1.SelectedIndexChanged -= ehTabChange;
 			TabPage tabCurr = tabControl1.TabPages[tabControl1.SelectedIndex];
+			showDiagnostics = (sdrCore.Status.StationName == "Production");
+			// Mono fails moving the focus off a removed page that is the last one selected
+			tabControl1.Focus();
 
 			if (tabControl1.TabPages.Contains(tabDebug))
 				tabControl1.TabPages.RemoveAt(FindTab(ref tabDebug));
@@ -1941,7 +1968,7 @@ namespace Garvevex.SDRCommPPC
 
 		private void PopulateStatusFields()
 		{
-			bool isStation = (sdrCore.Status.DeviceType == EDeviceTypes.Station);
+			bool isStation = (sdrCore.Status.DeviceType == EDeviceTypes.SDR);
 			bool isDitch = (sdrCore.Status.DeviceType == EDeviceTypes.DitchMaster);
 
 			//Calibration status
@@ -1992,7 +2019,7 @@ namespace Garvevex.SDRCommPPC
 
 			textStationName.Text = sdrCore.Status.StationName;
 
-			bool isEnglish = (sdrCore.Status.Units == EStageUnits.English);
+			bool isEnglish = (sdrCore.Status.Units == EStageUnits.Feet);
 			textStage.Text = sdrCore.Status.Stage.ToString("F" + sdrCore.Setup.StageRightDigits.ToString("00")) + ((isEnglish) ? " ft" : " m");
 			textStage2.Text = sdrCore.Status.SecondarySensorReading.ToString("F" + sdrCore.Setup.StageRightDigits.ToString("00")) + ((isEnglish) ? " ft" : " m");
 
@@ -2114,7 +2141,7 @@ namespace Garvevex.SDRCommPPC
 				readingToSet = sdrCore.Status.SecondarySensorReading;
 			}
 			
-			if (sdrCore.Status.DeviceType == EDeviceTypes.FlowMeter)
+			if (sdrCore.Status.DeviceType == EDeviceTypes.WaterMonitor)
 				readingToSet = sdrCore.Status.Discharge;
 
 			SetStageDlg setStageDlg = new SetStageDlg(sdrCore,readingToSet,stage);
@@ -2140,12 +2167,12 @@ namespace Garvevex.SDRCommPPC
 			inhibitChangeDetect = true;
 
 			deviceSelectDlg.cbDevice.Items.Clear();
-			deviceSelectDlg.cbDevice.Items.Add(EDeviceTypes.Station.ToString());
+			deviceSelectDlg.cbDevice.Items.Add(EDeviceTypes.SDR.ToString());
 
 			if (sdrCore.Setup.Version >= 16)
 			{
 				menuToolsChangeDeviceType.Enabled = true;
-				deviceSelectDlg.cbDevice.Items.Add(EDeviceTypes.FlowMeter.ToString());
+				deviceSelectDlg.cbDevice.Items.Add(EDeviceTypes.WaterMonitor.ToString());
 
 				if (sdrCore.Setup.Version >= 32 && sdrCore.Status.AnalogOption)
 					deviceSelectDlg.cbDevice.Items.Add(EDeviceTypes.DitchMaster.ToString());
@@ -2154,7 +2181,7 @@ namespace Garvevex.SDRCommPPC
 				menuToolsChangeDeviceType.Enabled = false;
 
 			bool isDitch = (sdrCore.Setup.DeviceType == EDeviceTypes.DitchMaster);
-			bool isFlow = (sdrCore.Setup.DeviceType == EDeviceTypes.FlowMeter);
+			bool isFlow = (sdrCore.Setup.DeviceType == EDeviceTypes.WaterMonitor);
 
 			//device specific control stuff
 			if(isDitch)
@@ -2324,7 +2351,7 @@ namespace Garvevex.SDRCommPPC
 
 			if (sdrCore.Setup.Version >= 32)
 			{
-				cbDischargeEquation.Items.Add(EDischargeEquations.GateRating);
+				cbDischargeEquation.Items.Add(EDischargeEquations.Dual);
 				cbDischargeEquation.Items.Add(EDischargeEquations.RatingTable);
 				
 				textCoefficientC.Show();
@@ -2431,7 +2458,7 @@ namespace Garvevex.SDRCommPPC
 					else
 						moreDischargeDlg.checkGateAreaFixed.Enabled = false;
 
-					if (sdrCore.Setup.DeviceType == EDeviceTypes.Station)
+					if (sdrCore.Setup.DeviceType == EDeviceTypes.SDR)
 						moreDischargeDlg.textGateArea.Enabled = true;
 
 					moreDischargeDlg.cbTableType.Enabled = false;		//still off
@@ -2635,7 +2662,7 @@ namespace Garvevex.SDRCommPPC
 					if (result == DialogResult.Yes)
 					{
 						double readingToSet = sdrCore.Status.Stage;
-						if (sdrCore.Status.DeviceType == EDeviceTypes.FlowMeter)
+						if (sdrCore.Status.DeviceType == EDeviceTypes.WaterMonitor)
 							readingToSet = sdrCore.Status.Discharge;
 
 						SetStageDlg setStageDlg = new SetStageDlg(sdrCore,readingToSet,1);
@@ -2987,7 +3014,7 @@ namespace Garvevex.SDRCommPPC
 
 		private void UpdateDataPage()
 		{
-			bool isStation = (sdrCore.Status.DeviceType == EDeviceTypes.Station);
+			bool isStation = (sdrCore.Status.DeviceType == EDeviceTypes.SDR);
 			bool isDitch = (sdrCore.Status.DeviceType == EDeviceTypes.DitchMaster);
 
 			int index = cbViewData.SelectedIndex;
@@ -3035,10 +3062,10 @@ namespace Garvevex.SDRCommPPC
 			cbViewData.SelectedIndex = (index < cbViewData.Items.Count)? index : 0;
 
 			DownloadDlg download = new DownloadDlg(sdrCore);
-			download.Span = EDownloadSpans.LastXDays;
+			download.Span = EDownloadSpans.START_TIME_TO_END_LOG;
 			download.StartTime = DateTime.Now - sdrCore.Status.TimeDelta - downloadDuration;
 			download.RealDownload = false;
-			download.Content = EDownloadContents.Data;
+			download.Content = EDownloadContents.DATA;
 			download.ExportToCSV = false;
 			download.ConvertToLogEntryCollection = true;
 
@@ -3077,7 +3104,7 @@ namespace Garvevex.SDRCommPPC
 
 			Cursor.Current = Cursors.WaitCursor;
 
-			bool isStation = (sdrCore.Status.DeviceType == EDeviceTypes.Station);
+			bool isStation = (sdrCore.Status.DeviceType == EDeviceTypes.SDR);
 			bool isDitch = (sdrCore.Status.DeviceType == EDeviceTypes.DitchMaster);
 
 			for (int i=0; i<logEntries.Count; ++i)
@@ -3088,14 +3115,14 @@ namespace Garvevex.SDRCommPPC
 						|| (cbViewData.SelectedIndex == 0 && logEntries.Item(i).IsMeasurement ) //data only
 						|| (cbViewData.SelectedIndex == 1 && logEntries.Item(i).IsEvent ) //events only
 						|| (cbViewData.SelectedIndex == 2 && ( logEntries.Item(i).IsEvent || logEntries.Item(i).IsMeasurement) ) //data and events
-						|| (cbViewData.SelectedIndex == 3 && logEntries.Item(i).Type == ELogTypes.StageWaterLevel)
-						|| (cbViewData.SelectedIndex == 4 && logEntries.Item(i).Type == ELogTypes.StageWaterLevelDailyMin)
-						|| (cbViewData.SelectedIndex == 5 && logEntries.Item(i).Type == ELogTypes.DischargeDist2Water)
-						|| (cbViewData.SelectedIndex == 6 && logEntries.Item(i).Type == ELogTypes.Volume)
-						|| (cbViewData.SelectedIndex == 7 && logEntries.Item(i).Type == ELogTypes.BatteryVoltage)
-						|| (cbViewData.SelectedIndex == 8 && logEntries.Item(i).Type == ELogTypes.DailyMeanEA)
-						|| (cbViewData.SelectedIndex == 9 && logEntries.Item(i).Type == ELogTypes.StageWaterLevel2)
-						|| (cbViewData.SelectedIndex == 10 && logEntries.Item(i).Type == ELogTypes.StageWaterLevelDailyMin2))
+						|| (cbViewData.SelectedIndex == 3 && logEntries.Item(i).Type == ELogEntryTypes.STAGE)
+						|| (cbViewData.SelectedIndex == 4 && logEntries.Item(i).Type == ELogEntryTypes.DAILY_STAGE)
+						|| (cbViewData.SelectedIndex == 5 && logEntries.Item(i).Type == ELogEntryTypes.DISCHARGE)
+						|| (cbViewData.SelectedIndex == 6 && logEntries.Item(i).Type == ELogEntryTypes.DAILY_VOLUME)
+						|| (cbViewData.SelectedIndex == 7 && logEntries.Item(i).Type == ELogEntryTypes.BATTERY_VOLTAGE)
+						|| (cbViewData.SelectedIndex == 8 && logEntries.Item(i).Type == ELogEntryTypes.DAILY_DISCHARGE)
+						|| (cbViewData.SelectedIndex == 9 && logEntries.Item(i).Type == ELogEntryTypes.STAGE_TWO)
+						|| (cbViewData.SelectedIndex == 10 && logEntries.Item(i).Type == ELogEntryTypes.DAILY_STAGE_TWO))
 					{
 						ListViewItem item = logEntries.Item(i).ToListViewItem();
 						listViewData.Items.Add(item);
@@ -3107,14 +3134,14 @@ namespace Garvevex.SDRCommPPC
 						|| (cbViewData.SelectedIndex == 0 && logEntries.Item(i).IsMeasurement ) //data only
 						|| (cbViewData.SelectedIndex == 1 && logEntries.Item(i).IsEvent ) //events only
 						|| (cbViewData.SelectedIndex == 2 && ( logEntries.Item(i).IsEvent || logEntries.Item(i).IsMeasurement) ) //data and events
-						|| (cbViewData.SelectedIndex == 3 && logEntries.Item(i).Type == ELogTypes.Canal2WaterLevel) //ditch level
-						|| (cbViewData.SelectedIndex == 4 && logEntries.Item(i).Type == ELogTypes.Canal2WaterLevelDailyMin) //daily ditch min
-						|| (cbViewData.SelectedIndex == 5 && logEntries.Item(i).Type == ELogTypes.DischargeDist2Water)
-						|| (cbViewData.SelectedIndex == 6 && logEntries.Item(i).Type == ELogTypes.Volume)
-						|| (cbViewData.SelectedIndex == 7 && logEntries.Item(i).Type == ELogTypes.BatteryVoltage)
-						|| (cbViewData.SelectedIndex == 8 && logEntries.Item(i).Type == ELogTypes.DailyMeanEA)
-						|| (cbViewData.SelectedIndex == 9 && logEntries.Item(i).Type == ELogTypes.CanalWaterLevel) //canal level
-						|| (cbViewData.SelectedIndex == 10 && logEntries.Item(i).Type == ELogTypes.CanalWaterLevelDailyMin)) //daily canal min
+						|| (cbViewData.SelectedIndex == 3 && logEntries.Item(i).Type == ELogEntryTypes.DITCH_LEVEL) //ditch level
+						|| (cbViewData.SelectedIndex == 4 && logEntries.Item(i).Type == ELogEntryTypes.DAILY_DITCH) //daily ditch min
+						|| (cbViewData.SelectedIndex == 5 && logEntries.Item(i).Type == ELogEntryTypes.DISCHARGE)
+						|| (cbViewData.SelectedIndex == 6 && logEntries.Item(i).Type == ELogEntryTypes.DAILY_VOLUME)
+						|| (cbViewData.SelectedIndex == 7 && logEntries.Item(i).Type == ELogEntryTypes.BATTERY_VOLTAGE)
+						|| (cbViewData.SelectedIndex == 8 && logEntries.Item(i).Type == ELogEntryTypes.DAILY_DISCHARGE)
+						|| (cbViewData.SelectedIndex == 9 && logEntries.Item(i).Type == ELogEntryTypes.CANAL_LEVEL) //canal level
+						|| (cbViewData.SelectedIndex == 10 && logEntries.Item(i).Type == ELogEntryTypes.DAILY_CANAL)) //daily canal min
 					{
 						ListViewItem item = logEntries.Item(i).ToListViewItem();
 						listViewData.Items.Add(item);
@@ -3126,9 +3153,9 @@ namespace Garvevex.SDRCommPPC
 						|| (cbViewData.SelectedIndex == 0 && logEntries.Item(i).IsMeasurement ) //data only
 						|| (cbViewData.SelectedIndex == 1 && logEntries.Item(i).IsEvent ) //events only
 						|| (cbViewData.SelectedIndex == 2 && ( logEntries.Item(i).IsEvent || logEntries.Item(i).IsMeasurement) ) //data and events
-						|| (cbViewData.SelectedIndex == 3 && logEntries.Item(i).Type == ELogTypes.WaterLevel)
-						|| (cbViewData.SelectedIndex == 4 && logEntries.Item(i).Type == ELogTypes.WaterLevelDailyMin)
-						|| (cbViewData.SelectedIndex == 5 && logEntries.Item(i).Type == ELogTypes.BatteryVoltage))
+						|| (cbViewData.SelectedIndex == 3 && logEntries.Item(i).Type == ELogEntryTypes.WATERLEVEL)
+						|| (cbViewData.SelectedIndex == 4 && logEntries.Item(i).Type == ELogEntryTypes.DAILY_WATERLEVEL)
+						|| (cbViewData.SelectedIndex == 5 && logEntries.Item(i).Type == ELogEntryTypes.BATTERY_VOLTAGE))
 					{
 						ListViewItem item = logEntries.Item(i).ToListViewItem();
 						listViewData.Items.Add(item);

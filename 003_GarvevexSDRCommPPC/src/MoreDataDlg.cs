@@ -10,6 +10,7 @@ namespace Garvevex.SDRCommPPC
 {
 	public class MoreDataDlg : System.Windows.Forms.Form
 	{
+		private System.Windows.Forms.Button btnOk;
 		private System.Windows.Forms.Button btnCancel;
 		internal System.Windows.Forms.RadioButton rbDay;
 		internal System.Windows.Forms.RadioButton rbWeek;
@@ -27,6 +28,7 @@ namespace Garvevex.SDRCommPPC
 
 		private void InitializeComponent()
 		{
+			this.btnOk = new System.Windows.Forms.Button();
 			this.btnCancel = new System.Windows.Forms.Button();
 			this.rbDay = new System.Windows.Forms.RadioButton();
 			this.rbWeek = new System.Windows.Forms.RadioButton();
@@ -35,9 +37,17 @@ namespace Garvevex.SDRCommPPC
 			this.SuspendLayout();
 
 
-			this.btnCancel.Location = new System.Drawing.Point(84, 160);
+			this.btnOk.Location = new System.Drawing.Point(44, 160);
+			this.btnOk.Name = "btnOk";
+			this.btnOk.Size = new System.Drawing.Size(72, 22);
+			this.btnOk.TabIndex = 5;
+			this.btnOk.Text = "Ok";
+
+			this.btnOk.Click += new System.EventHandler(this.OnBtnOk);
+
+			this.btnCancel.Location = new System.Drawing.Point(124, 160);
 			this.btnCancel.Name = "btnCancel";
-			this.btnCancel.Size = new System.Drawing.Size(72, 20);
+			this.btnCancel.Size = new System.Drawing.Size(72, 22);
 			this.btnCancel.TabIndex = 4;
 			this.btnCancel.Text = "Cancel";
 
@@ -76,6 +86,7 @@ namespace Garvevex.SDRCommPPC
 			this.Controls.Add(this.rbWeek);
 			this.Controls.Add(this.rbDay);
 			this.Controls.Add(this.btnCancel);
+			this.Controls.Add(this.btnOk);
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Name = "MoreDataDlg";
@@ -89,9 +100,14 @@ namespace Garvevex.SDRCommPPC
 		}
 
 
+		private void OnBtnOk(object sender, System.EventArgs e)
+		{
+			DialogResult = DialogResult.OK;
+		}
+
 		private void OnBtnCancel(object sender, System.EventArgs e)
 		{
-			// The only handler; closes the dialog with Cancel.
+			// Closes the dialog with Cancel.
 			DialogResult = DialogResult.Cancel;
 		}
 	}

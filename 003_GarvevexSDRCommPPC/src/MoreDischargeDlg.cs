@@ -113,7 +113,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnSendTable.Location = new System.Drawing.Point(41, 80);
 			this.btnSendTable.Name = "btnSendTable";
-			this.btnSendTable.Size = new System.Drawing.Size(76, 20);
+			this.btnSendTable.Size = new System.Drawing.Size(76, 22);
 			this.btnSendTable.TabIndex = 1;
 			this.btnSendTable.Text = "Send Table";
 			this.btnSendTable.Click += new System.EventHandler(this.OnBtnSendRatingTable);
@@ -122,7 +122,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnGetTable.Location = new System.Drawing.Point(123, 80);
 			this.btnGetTable.Name = "btnGetTable";
-			this.btnGetTable.Size = new System.Drawing.Size(76, 20);
+			this.btnGetTable.Size = new System.Drawing.Size(76, 22);
 			this.btnGetTable.TabIndex = 0;
 			this.btnGetTable.Text = "Get Table";
 			this.btnGetTable.Click += new System.EventHandler(this.OnBtnGetRatingTable);

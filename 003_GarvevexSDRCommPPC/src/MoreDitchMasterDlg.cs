@@ -123,7 +123,7 @@ namespace Garvevex.SDRCommPPC
             // 
             this.btnMoveGate.Location = new System.Drawing.Point(76, 180);
             this.btnMoveGate.Name = "btnMoveGate";
-            this.btnMoveGate.Size = new System.Drawing.Size(88, 20);
+            this.btnMoveGate.Size = new System.Drawing.Size(88, 22);
             this.btnMoveGate.TabIndex = 2;
             this.btnMoveGate.Text = "Move Gate...";
             this.btnMoveGate.Click += new System.EventHandler(this.OnBtnMoveGate);
@@ -141,7 +141,7 @@ namespace Garvevex.SDRCommPPC
             // 
             this.btnModifyGateControl.Location = new System.Drawing.Point(72, 88);
             this.btnModifyGateControl.Name = "btnModifyGateControl";
-            this.btnModifyGateControl.Size = new System.Drawing.Size(88, 20);
+            this.btnModifyGateControl.Size = new System.Drawing.Size(88, 22);
             this.btnModifyGateControl.TabIndex = 0;
             this.btnModifyGateControl.Text = "Modify...";
             this.btnModifyGateControl.Click += new System.EventHandler(this.OnBtnModifyGateControl);
@@ -168,7 +168,7 @@ namespace Garvevex.SDRCommPPC
             this.btnResetVolumeDelivered.Font = new System.Drawing.Font("Tahoma", 9F, System.Drawing.FontStyle.Regular);
             this.btnResetVolumeDelivered.Location = new System.Drawing.Point(52, 224);
             this.btnResetVolumeDelivered.Name = "btnResetVolumeDelivered";
-            this.btnResetVolumeDelivered.Size = new System.Drawing.Size(136, 20);
+            this.btnResetVolumeDelivered.Size = new System.Drawing.Size(136, 24);
             this.btnResetVolumeDelivered.TabIndex = 0;
             this.btnResetVolumeDelivered.Text = "Reset Vol Delivered...";
             this.btnResetVolumeDelivered.Click += new System.EventHandler(this.OnResetVolumeDelivered);

@@ -109,7 +109,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnConfigSensor1.Location = new System.Drawing.Point(84, 60);
 			this.btnConfigSensor1.Name = "btnConfigSensor1";
-			this.btnConfigSensor1.Size = new System.Drawing.Size(72, 20);
+			this.btnConfigSensor1.Size = new System.Drawing.Size(72, 22);
 			this.btnConfigSensor1.TabIndex = 2;
 			this.btnConfigSensor1.Text = "Sensor 1...";
 			this.btnConfigSensor1.Click += new System.EventHandler(this.OnClickConfigSensor1);
@@ -118,7 +118,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnConfigSensor2.Location = new System.Drawing.Point(84, 124);
 			this.btnConfigSensor2.Name = "btnConfigSensor2";
-			this.btnConfigSensor2.Size = new System.Drawing.Size(72, 20);
+			this.btnConfigSensor2.Size = new System.Drawing.Size(72, 22);
 			this.btnConfigSensor2.TabIndex = 1;
 			this.btnConfigSensor2.Text = "Sensor 2...";
 			this.btnConfigSensor2.Click += new System.EventHandler(this.OnClickConfigSensor2);

@@ -172,7 +172,7 @@ namespace Garvevex.SDRCommPPC
     {
       while( !closing )
       {
-        if( sdrCore.Status.DeviceType == EDeviceTypes.IsRTU )
+        if( sdrCore.Status.DeviceType == EDeviceTypes.DitchMaster )
         {
           textGatePosition.Text = sdrCore.GetGatePosition( true );
         }

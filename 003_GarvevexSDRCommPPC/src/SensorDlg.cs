@@ -521,7 +521,7 @@ namespace Garvevex.SDRCommPPC
 
             // make sure the input is between the allowable range for the
             // shaft encoder sensor types, 0-15
-            if (this.sdrCore.Status.DeviceType == EDeviceTypes.Encoder)
+            if (this.currentType == ESensorTypes.Encoder)
             {
                 if (((val < 0) || (val > 15)))
                 {

@@ -43,7 +43,7 @@ namespace Garvevex.SDRCommPPC
 
       textCurrentStage.Text = initialValue.ToString( format );
 
-      if( sdrCore.Status.DeviceType == EDeviceTypes.IsLogger )
+      if( sdrCore.Status.DeviceType == EDeviceTypes.SDR )
       {
         if( sensorToCalibrate == 1 )
         {
@@ -56,7 +56,7 @@ namespace Garvevex.SDRCommPPC
           btnOk.Text = "&Set Stage2";
         }
       }
-      else if( sdrCore.Status.DeviceType == EDeviceTypes.IsRTU )
+      else if( sdrCore.Status.DeviceType == EDeviceTypes.DitchMaster )
       {
         if( sensorToCalibrate == 1 )
         {
@@ -120,7 +120,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnOk.Location = new System.Drawing.Point(45, 148);
 			this.btnOk.Name = "btnOk";
-			this.btnOk.Size = new System.Drawing.Size(72, 20);
+			this.btnOk.Size = new System.Drawing.Size(72, 22);
 			this.btnOk.TabIndex = 1;
 			this.btnOk.Text = "Set Stage";
 			this.btnOk.Click += new System.EventHandler(this.OnBtnOk);
@@ -129,7 +129,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnCancel.Location = new System.Drawing.Point(123, 148);
 			this.btnCancel.Name = "btnCancel";
-			this.btnCancel.Size = new System.Drawing.Size(72, 20);
+			this.btnCancel.Size = new System.Drawing.Size(72, 22);
 			this.btnCancel.TabIndex = 0;
 			this.btnCancel.Text = "Cancel";
 			this.btnCancel.Click += new System.EventHandler(this.OnBtnCancel);

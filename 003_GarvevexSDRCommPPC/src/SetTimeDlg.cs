@@ -86,7 +86,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnSetTime.Location = new System.Drawing.Point(44, 148);
 			this.btnSetTime.Name = "btnSetTime";
-			this.btnSetTime.Size = new System.Drawing.Size(72, 20);
+			this.btnSetTime.Size = new System.Drawing.Size(72, 22);
 			this.btnSetTime.TabIndex = 3;
 			this.btnSetTime.Text = "Set Time";
 			this.btnSetTime.Click += new System.EventHandler(this.OnBtnSetTime);
@@ -112,7 +112,7 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.btnCancel.Location = new System.Drawing.Point(124, 148);
 			this.btnCancel.Name = "btnCancel";
-			this.btnCancel.Size = new System.Drawing.Size(72, 20);
+			this.btnCancel.Size = new System.Drawing.Size(72, 22);
 			this.btnCancel.TabIndex = 0;
 			this.btnCancel.Text = "Cancel";
 			this.btnCancel.Click += new System.EventHandler(this.OnBtnCancel);

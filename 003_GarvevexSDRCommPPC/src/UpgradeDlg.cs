@@ -77,7 +77,7 @@ namespace Garvevex.SDRCommPPC
             // 
             this.btnCancel.Location = new System.Drawing.Point(84, 152);
             this.btnCancel.Name = "btnCancel";
-            this.btnCancel.Size = new System.Drawing.Size(72, 20);
+            this.btnCancel.Size = new System.Drawing.Size(72, 22);
             this.btnCancel.TabIndex = 3;
             this.btnCancel.Text = "Cancel";
             this.btnCancel.Click += new System.EventHandler(this.OnBtnCancel);
