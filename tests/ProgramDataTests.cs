@@ -18,12 +18,6 @@ namespace SDRComm.Tests
 	/// </summary>
 	public class ProgramDataTests
 	{
-		private static void Wait(Func<bool> done)
-		{
-			for (int i = 0; i < 100 && !done(); i++)
-				Thread.Sleep(100);
-		}
-
 		private static string[] ListNames(ProgramHarness p)
 		{
 			string[] names = null;
@@ -139,7 +133,7 @@ namespace SDRComm.Tests
 					Assert.InRange(lines.Length - 3, 190, 200);
 					Assert.All(lines.Skip(3), l => Assert.Matches(@"^\d\d/\d\d/\d{4} \d\d:\d\d:00,", l));
 					Assert.Contains(lines, l => l.Contains(",ft,") && l.Contains(",cfs,") && l.Contains(",V,"));
-					Wait(() => graphed > 0);
+					ProgramHarness.Wait(() => graphed > 0);
 					Assert.InRange(graphed, 180, 200);
 
 					DateTime start = DateTime.Now.AddDays(-1);
@@ -226,11 +220,7 @@ namespace SDRComm.Tests
 				p.Click("OnSendSetup");
 				Assert.True(debugShown());
 
-				SDRCore other = new SDRCore(ok => { });
-				other.PortName = "TCP/IP";
-				other.IPAddress = "127.0.0.1";
-				other.IPPort = p.Server.TcpPort;
-				Assert.True(other.Open());
+				SDRCore other = p.Other();
 				// a request with a spoilt CRC makes the device assert
 				other.Port.Write(new byte[] { 0xAA, 1, 0x70, 0x00, 0, 0, 0x12, 0x34 });
 				Thread.Sleep(200);

@@ -131,6 +131,34 @@ namespace SDRComm.Tests
 			return text;
 		}
 
+		/// <summary>A second connection to the stand-in, to change or read the device behind the program's back.</summary>
+		public SDRCore Other()
+		{
+			SDRCore core = new SDRCore(ok => { });
+			core.PortName = "TCP/IP";
+			core.IPAddress = "127.0.0.1";
+			core.IPPort = Server.TcpPort;
+			Assert.True(core.Open());
+			return core;
+		}
+
+		/// <summary>The setup the device holds now.</summary>
+		public Setup DeviceSetup()
+		{
+			Setup s = new Setup();
+			SDRCore core = Other();
+			Assert.True(core.FetchSetup(s));
+			core.Close();
+			return s;
+		}
+
+		/// <summary>Waits up to ten seconds for a condition.</summary>
+		public static void Wait(Func<bool> done)
+		{
+			for (int i = 0; i < 100 && !done(); i++)
+				Thread.Sleep(100);
+		}
+
 		public string LastMessage
 		{
 			get { lock (Messages) return Messages.LastOrDefault(); }

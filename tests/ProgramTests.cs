@@ -15,32 +15,6 @@ namespace SDRComm.Tests
 	/// </summary>
 	public class ProgramTests
 	{
-		// a second connection to the stand-in, to change or read the device behind the program's back
-		private static SDRCore Other(ProgramHarness p)
-		{
-			SDRCore core = new SDRCore(ok => { });
-			core.PortName = "TCP/IP";
-			core.IPAddress = "127.0.0.1";
-			core.IPPort = p.Server.TcpPort;
-			Assert.True(core.Open());
-			return core;
-		}
-
-		private static Setup DeviceSetup(ProgramHarness p)
-		{
-			Setup s = new Setup();
-			SDRCore core = Other(p);
-			Assert.True(core.FetchSetup(s));
-			core.Close();
-			return s;
-		}
-
-		private static void Wait(Func<bool> done)
-		{
-			for (int i = 0; i < 100 && !done(); i++)
-				Thread.Sleep(100);
-		}
-
 		[Fact]
 		public void StartAsksToConnectAndFillsTheMainTabRefreshAndPeriodicUpdateRereadIt()
 		{
@@ -53,7 +27,7 @@ namespace SDRComm.Tests
 				Assert.StartsWith("Ok: 12.", p.Text("textBatteryStatus"));
 				Assert.Equal("Enabled.", p.Text("textDischargeEqStatus"));
 
-				SDRCore other = Other(p);
+				SDRCore other = p.Other();
 				Assert.True(other.Calibrate(4.25, 1));
 				p.Click("OnRefresh");
 				Assert.Equal("Ok.", p.Text("textCalibrationStatus"));
@@ -62,7 +36,7 @@ namespace SDRComm.Tests
 				Assert.True(other.SetTime(new DateTime(2024, 5, 6, 7, 8, 9)));
 				other.Close();
 				p.Click("OnCheckUpdatePeriodically");
-				Wait(() => p.Text("textTimeStatus") != "Not set!");
+				ProgramHarness.Wait(() => p.Text("textTimeStatus") != "Not set!");
 				Assert.StartsWith("05/06/24 07:0", p.Text("textTimeStatus"));
 			}
 		}
@@ -126,7 +100,7 @@ namespace SDRComm.Tests
 				Assert.Equal("30 min", p.Text("cbInterval"));
 				Assert.False(p.Get<CheckBox>("checkLogDailyValues").Checked);
 				Assert.Equal("1234", p.Text("textWDID"));
-				Setup s = DeviceSetup(p);
+				Setup s = p.DeviceSetup();
 				Assert.Equal(EBatteryTypes.Alkaline, s.BatteryType);
 				Assert.Equal(3, s.StageRightDigits);
 				Assert.Equal(EStageUnits.Meters, s.StageUnits);
@@ -150,7 +124,7 @@ namespace SDRComm.Tests
 				Assert.Equal("Right Digits must be between 0 and 7, inclusive. ", p.LastMessage);
 				p.Click("OnSendSetup");
 				Assert.Equal("An error occurred converting one of the settings. Please correct the problem and try again.", p.LastMessage);
-				Assert.Equal(2, DeviceSetup(p).StageRightDigits);
+				Assert.Equal(2, p.DeviceSetup().StageRightDigits);
 				p.Answer(DialogResult.No);		// leave without sending
 			}
 		}
@@ -188,7 +162,7 @@ namespace SDRComm.Tests
 
 				p.Answer(DialogResult.No);
 				p.Click("OnSendSetup");
-				Setup s = DeviceSetup(p);
+				Setup s = p.DeviceSetup();
 				Assert.True(s.SecondarySensorEnable);
 				Assert.Equal(10, s.SensorAveragingTime);
 				Assert.True(p.Get<Button>("btnSetStage2").Enabled);
@@ -200,7 +174,7 @@ namespace SDRComm.Tests
 		{
 			using (ProgramHarness p = new ProgramHarness())
 			{
-				SDRCore other = Other(p);
+				SDRCore other = p.Other();
 				Setup s = new Setup();
 				Assert.True(other.FetchSetup(s));
 				s.SecondarySensorEnable = true;
@@ -245,7 +219,7 @@ namespace SDRComm.Tests
 				p.Click("OnCheckUpdatePeriodically");
 				p.Answer(DialogResult.Yes);
 				p.Click("OnFileExit");
-				Assert.Equal("Renamed", DeviceSetup(p).StationName);
+				Assert.Equal("Renamed", p.DeviceSetup().StationName);
 				RegistryKey key = Registry.CurrentUser.OpenSubKey(@"Software\Garvevex\SDRComm");
 				Assert.Equal("127.0.0.1", key.GetValue("IPAddress"));
 				Assert.Equal(p.Server.TcpPort, key.GetValue("IPPort"));

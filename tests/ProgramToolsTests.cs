@@ -15,18 +15,6 @@ namespace SDRComm.Tests
 	/// </summary>
 	public class ProgramToolsTests
 	{
-		private static Setup DeviceSetup(ProgramHarness p)
-		{
-			SDRCore core = new SDRCore(ok => { });
-			core.PortName = "TCP/IP";
-			core.IPAddress = "127.0.0.1";
-			core.IPPort = p.Server.TcpPort;
-			Setup s = new Setup();
-			Assert.True(core.Open() && core.FetchSetup(s));
-			core.Close();
-			return s;
-		}
-
 		private static T F<T>(object form, string field)
 		{
 			return (T)form.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
@@ -99,7 +87,7 @@ namespace SDRComm.Tests
 
 				p.Answer(DialogResult.No);
 				p.Click("OnSendSetup");
-				Setup s = DeviceSetup(p);
+				Setup s = p.DeviceSetup();
 				Assert.Equal(EDischargeEquations.RatingTable, s.DischargeEquation);
 				Assert.Equal(ERatingTableTypes.LogLinear, s.RatingTableType);
 				Assert.Equal(24, s.ParshallFlumeWidth);
@@ -163,7 +151,7 @@ namespace SDRComm.Tests
 				p.Click("OnSendSetup");
 				Assert.Equal("OFF/80%/2.50", p.Text("textGateInfo"));
 				Assert.StartsWith("0.0", p.Text("textVolume"));
-				Setup s = DeviceSetup(p);
+				Setup s = p.DeviceSetup();
 				Assert.Equal(4f, s.MaxGateHeight);
 				Assert.Equal(EGateControlFailureActions.Nothing, s.GateControlFailureAction);
 				Assert.Equal(50, s.StartupGateHeight);
@@ -245,7 +233,7 @@ namespace SDRComm.Tests
 				Assert.Equal("30 min", p.Text("cbInterval"));
 				p.Click("OnToolsSetSetupDefault");
 				Assert.Equal("This will reset all setup settings in the unit to the default! Are you sure you want to do this?", p.LastMessage);
-				Assert.Equal(new Setup().Interval, DeviceSetup(p).Interval);
+				Assert.Equal(new Setup().Interval, p.DeviceSetup().Interval);
 				Assert.NotEqual("30 min", p.Text("cbInterval"));
 
 				p.Click("OnToolsResetPassword");
@@ -259,7 +247,7 @@ namespace SDRComm.Tests
 				});
 				p.Click("OnToolsChangeDeviceType");
 				Assert.Equal("The device type has been changed.", p.LastMessage);
-				Assert.Equal(EDeviceTypes.WaterMonitor, DeviceSetup(p).DeviceType);
+				Assert.Equal(EDeviceTypes.WaterMonitor, p.DeviceSetup().DeviceType);
 				Assert.Equal("Level:", p.Text("labelStage"));
 			}
 		}
