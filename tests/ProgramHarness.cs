@@ -116,12 +116,14 @@ namespace SDRComm.Tests
 		public T Get<T>(string field, object owner = null)
 		{
 			T value = default(T);
-			Run(f =>
-			{
-				object o = owner ?? f;
-				value = (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
-			});
+			Run(f => value = Field<T>(owner ?? f, field));
 			return value;
+		}
+
+		/// <summary>A private field of an object, read on the calling thread (a dialog handler's, say).</summary>
+		public static T Field<T>(object owner, string field)
+		{
+			return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 		}
 
 		public string Text(string control)

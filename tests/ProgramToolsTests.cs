@@ -15,17 +15,12 @@ namespace SDRComm.Tests
 	/// </summary>
 	public class ProgramToolsTests
 	{
-		private static T F<T>(object form, string field)
-		{
-			return (T)form.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(form);
-		}
-
 		// answers the next file dialog (under Mono a CommonDialog's form) as a user would: a file name, then Open or Save
 		private static void OnFileDialog(ProgramHarness p, string file)
 		{
 			p.OnDialog<Form>(f =>
 			{
-				FileDialog dialog = F<FileDialog>(f, "owner");
+				FileDialog dialog = ProgramHarness.Field<FileDialog>(f, "owner");
 				((ComboBox)typeof(FileDialog).GetField("fileNameComboBox", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(dialog)).Text = file;
 				typeof(FileDialog).GetMethod("OnClickOpenSaveButton", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(dialog, new object[] { dialog, EventArgs.Empty });
 			});
@@ -66,8 +61,8 @@ namespace SDRComm.Tests
 				string badFile = null;
 				InDialog<MoreDischargeDlg>(p, d =>
 				{
-					Assert.True(Validate(d, "ValidatePositive", F<TextBox>(d, "textGateArea"), "abc"));
-					F<TextBox>(d, "textGateArea").Text = "4";
+					Assert.True(Validate(d, "ValidatePositive", ProgramHarness.Field<TextBox>(d, "textGateArea"), "abc"));
+					ProgramHarness.Field<TextBox>(d, "textGateArea").Text = "4";
 					OnFileDialog(p, Path.Combine(dir, "bad.txt"));
 					ProgramHarness.Call(d, "OnBtnSendRatingTable", d, EventArgs.Empty);
 					badFile = p.LastMessage;
@@ -75,7 +70,7 @@ namespace SDRComm.Tests
 					ProgramHarness.Call(d, "OnBtnSendRatingTable", d, EventArgs.Empty);
 					OnFileDialog(p, Path.Combine(dir, "out.txt"));
 					ProgramHarness.Call(d, "OnBtnGetRatingTable", d, EventArgs.Empty);
-					F<ComboBox>(d, "cbTableType").SelectedIndex = (int)ERatingTableTypes.LogLinear;
+					ProgramHarness.Field<ComboBox>(d, "cbTableType").SelectedIndex = (int)ERatingTableTypes.LogLinear;
 				});
 				p.Click("OnBtnMoreDischarge");
 				Assert.StartsWith("An error occurred interpreting file: ", badFile);
@@ -126,16 +121,16 @@ namespace SDRComm.Tests
 				})));
 				InDialog<MoreDitchMasterDlg>(p, d =>
 				{
-					maxMessage = Validate(d, "ValidatePositiveOrZero", F<TextBox>(d, "textMaxGateHeight"), "x") ? p.LastMessage : null;
-					F<TextBox>(d, "textMaxGateHeight").Text = "4";
-					F<ComboBox>(d, "cbGateFailureAction").SelectedIndex = (int)EGateControlFailureActions.Nothing;
+					maxMessage = Validate(d, "ValidatePositiveOrZero", ProgramHarness.Field<TextBox>(d, "textMaxGateHeight"), "x") ? p.LastMessage : null;
+					ProgramHarness.Field<TextBox>(d, "textMaxGateHeight").Text = "4";
+					ProgramHarness.Field<ComboBox>(d, "cbGateFailureAction").SelectedIndex = (int)EGateControlFailureActions.Nothing;
 
 					// commit, target level, value 2.5, start now, no stop time
 					p.Answer(DialogResult.OK, DialogResult.Yes);
-					p.OnDialog<GetValueDlg>(v => { F<TextBox>(v, "textValue").Text = "2.5"; v.DialogResult = DialogResult.OK; });
+					p.OnDialog<GetValueDlg>(v => { ProgramHarness.Field<TextBox>(v, "textValue").Text = "2.5"; v.DialogResult = DialogResult.OK; });
 					p.Answer(DialogResult.No, DialogResult.No);
 					ProgramHarness.Call(d, "OnBtnModifyGateControl", d, EventArgs.Empty);
-					gateText = F<TextBox>(d, "textGateControl2").Text;
+					gateText = ProgramHarness.Field<TextBox>(d, "textGateControl2").Text;
 
 					p.Answer(DialogResult.OK);	// stop gate control to move the gate
 					ProgramHarness.Call(d, "OnBtnMoveGate", d, EventArgs.Empty);
@@ -169,7 +164,7 @@ namespace SDRComm.Tests
 				InDialog<MoreDitchMasterDlg>(p, d =>
 				{
 					p.Answer(DialogResult.OK, DialogResult.No);
-					p.OnDialog<GetValueDlg>(v => { F<TextBox>(v, "textValue").Text = "-1"; v.DialogResult = DialogResult.OK; });
+					p.OnDialog<GetValueDlg>(v => { ProgramHarness.Field<TextBox>(v, "textValue").Text = "-1"; v.DialogResult = DialogResult.OK; });
 					ProgramHarness.Call(d, "OnBtnModifyGateControl", d, EventArgs.Empty);
 				});
 				p.Click("OnBtnMoreDitchMaster");
