@@ -57,9 +57,14 @@ namespace SDRComm.Tests
 		{
 			using (ProgramHarness p = new ProgramHarness())
 			{
+				SDRCore other = p.Other();
+				Assert.True(other.ResetPassword());	// the device logs a Password Change event
+				other.Close();
 				Select(p, "tabData");
 				Assert.NotEmpty(ListNames(p));
 				Assert.All(ListNames(p), n => Assert.Contains(n, new[] { "Stage", "Discharge", "Batt Voltage" }));
+				p.Run(f => p.Get<ComboBox>("cbViewData").SelectedIndex = 1);	// Events
+				Assert.Equal(new[] { "Password Change" }, ListNames(p));
 				p.Run(f => p.Get<ComboBox>("cbViewData").SelectedIndex = 4);	// Daily Stage
 				Assert.True(ListNames(p).Length <= 1, "half a day holds one midnight at most");
 

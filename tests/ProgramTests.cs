@@ -145,6 +145,7 @@ namespace SDRComm.Tests
 						ProgramHarness.Call(d, "ValidateAveragingTime", p.Get<TextBox>("textAveragingTime", d), e);
 						averagingMessage = e.Cancel ? p.LastMessage : null;
 						p.Get<TextBox>("textAveragingTime", d).Text = "10";
+						p.Get<ComboBox>("cbSensorType", d).SelectedIndex = 1;	// SDI-12: the SDR has no analog option
 						d.DialogResult = DialogResult.OK;
 					}));
 				});
@@ -165,6 +166,7 @@ namespace SDRComm.Tests
 				Setup s = p.DeviceSetup();
 				Assert.True(s.SecondarySensorEnable);
 				Assert.Equal(10, s.SensorAveragingTime);
+				Assert.Equal(ESensorTypes.SDI12, s.SensorType);
 				Assert.True(p.Get<Button>("btnSetStage2").Enabled);
 			}
 		}
@@ -202,6 +204,18 @@ namespace SDRComm.Tests
 				});
 				p.Run(f => ProgramHarness.Call(f, "OnBtnSetStage", p.Get<Button>("btnSetStage2"), EventArgs.Empty));
 				Assert.Equal("7.50 ft", p.Text("textStage2"));
+			}
+
+			using (ProgramHarness p = new ProgramHarness(EDeviceTypes.WaterMonitor))
+			{
+				p.OnDialog<SetStageDlg>(d =>
+				{
+					p.Get<TextBox>("textCurrentStage", d).Text = "6";
+					ProgramHarness.Call(d, "OnBtnOk", d, EventArgs.Empty);
+				});
+				p.Click("OnBtnSetStage");
+				Assert.Equal("Dist to Water:", p.Text("labelDischarge"));
+				Assert.Equal("6.000 ft", p.Text("textDischarge"));
 			}
 		}
 

@@ -153,6 +153,12 @@ namespace SDRComm.Tests
 				Assert.Equal(60, s.GateControlInterval);
 				Assert.True(s.TargetWaterLevel);
 				Assert.Equal(2.5f, s.TargetLevel);
+
+				p.Run(f => p.Get<ComboBox>("cbTarget").SelectedIndex = 1);	// Discharge, and nothing else
+				Assert.Equal("Setup changed. Press \"Send Setup\" to re-sync.", p.Text("labelSetupStatus3"));
+				p.Answer(DialogResult.No);
+				p.Click("OnSendSetup");
+				Assert.False(p.DeviceSetup().TargetWaterLevel);
 			}
 		}
 

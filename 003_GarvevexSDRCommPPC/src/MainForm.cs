@@ -1234,6 +1234,7 @@ namespace Garvevex.SDRCommPPC
 			this.cbTarget.TabIndex = 13;
 			this.cbTarget.LostFocus += new System.EventHandler(this.OnCBLostFocus);
 			this.cbTarget.GotFocus += new System.EventHandler(this.OnCBGotFocus);
+			this.cbTarget.SelectedValueChanged += new System.EventHandler(this.OnChange);
 			// 
 			// labelTarget
 			// 
@@ -2749,7 +2750,7 @@ namespace Garvevex.SDRCommPPC
 				//end of new stuff
 
 				//sensor params
-				setup.SensorType = (ESensorTypes)((byte) moreSetupDlg.sensor1Dlg.cbSensorType.SelectedIndex);
+				setup.SensorType = moreSetupDlg.sensor1Dlg.currentType;
 				setup.SensorAveragingTime = Convert.ToInt32(moreSetupDlg.sensor1Dlg.textAveragingTime.Text);
 				setup.RotationDirection = (ERotationDirections) ((byte) moreSetupDlg.sensor1Dlg.cbRotation.SelectedIndex);
 				setup.WheelSize = (EWheelSizes) ((byte) moreSetupDlg.sensor1Dlg.cbWheelSize.SelectedIndex);
@@ -2760,7 +2761,7 @@ namespace Garvevex.SDRCommPPC
 				setup.SDISensorCommand = moreSetupDlg.sensor1Dlg.textSDICommand.Text;
 				setup.SDISensorParam = (Byte) Convert.ToInt32(moreSetupDlg.sensor1Dlg.textSDIParam.Text);
 
-				setup.SensorType2 = (ESensorTypes)((byte) moreSetupDlg.sensor2Dlg.cbSensorType.SelectedIndex);
+				setup.SensorType2 = moreSetupDlg.sensor2Dlg.currentType;
 				setup.SensorAveragingTime2 = Convert.ToInt32(moreSetupDlg.sensor2Dlg.textAveragingTime.Text);
 				setup.RotationDirection2 = (ERotationDirections) ((byte) moreSetupDlg.sensor2Dlg.cbRotation.SelectedIndex);
 				setup.WheelSize2 = (EWheelSizes) ((byte) moreSetupDlg.sensor2Dlg.cbWheelSize.SelectedIndex);
@@ -3065,7 +3066,7 @@ namespace Garvevex.SDRCommPPC
 			download.Span = EDownloadSpans.START_TIME_TO_END_LOG;
 			download.StartTime = DateTime.Now - sdrCore.Status.TimeDelta - downloadDuration;
 			download.RealDownload = false;
-			download.Content = EDownloadContents.DATA;
+			download.Content = EDownloadContents.DATA_AND_EVENTS;
 			download.ExportToCSV = false;
 			download.ConvertToLogEntryCollection = true;
 

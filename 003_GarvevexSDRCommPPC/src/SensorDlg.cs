@@ -14,7 +14,7 @@ namespace Garvevex.SDRCommPPC
         
         private int sensor;
 		
-		private ESensorTypes currentType;
+		internal ESensorTypes currentType;
 		internal System.Windows.Forms.ComboBox cbWheelSize;
 		internal System.Windows.Forms.ComboBox cbRotation;
 		internal System.Windows.Forms.Label labelWheelSize;

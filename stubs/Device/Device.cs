@@ -12,6 +12,8 @@
  * asserts, gate, volume, rating table, version and a log generated at the setup's interval from its
  * own readings (backdated by --history days, 2 by default). Logs and upgrades go by the project's
  * YModem. --status gives the size of the status reply (older firmware sent 52, 53 or 54 bytes).
+ * A water monitor reports, in the status's discharge slot, its distance to water: the setup's
+ * measuring point less its level; calibrating it takes that distance and sets the level to match.
  */
 using System;
 using System.Collections.Generic;
@@ -564,6 +566,8 @@ namespace DeviceStandIn
 				case EOpcodes.OPCODE_SET_SECONDARY_SENSOR:
 					bool second = req.Opcode == EOpcodes.OPCODE_SET_SECONDARY_SENSOR;
 					float v = req.GetFloat(0);
+					if (setup.DeviceType == EDeviceTypes.WaterMonitor)
+						v = setup.MeasuringPoint - v;	// the distance to water entered, as a level
 					bool ok = !float.IsNaN(v) && !float.IsInfinity(v) && (!second || setup.SecondarySensorEnable);
 					if (ok)
 					{
@@ -714,7 +718,7 @@ namespace DeviceStandIn
 			Packet p = new Packet(EOpcodes.OPCODE_GET_SDR_STATUS);
 			p.AddTime(now);
 			p.AddFloat(level);
-			p.AddFloat(Discharge(level));
+			p.AddFloat(setup.DeviceType == EDeviceTypes.WaterMonitor ? setup.MeasuringPoint - level : Discharge(level));
 			p.AddFloat((float)volume);
 			p.AddFloat(Battery(now));
 			p.AddUINT16((ushort)(Battery(now) >= 11.5f ? 1 : 0));	// battery life: 1 while the battery is good
