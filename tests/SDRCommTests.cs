@@ -176,6 +176,8 @@ namespace SDRComm.Tests
 			s.WheelCircumference2 = 20.5f;
 			Setup s2 = RoundTrip(s);
 			Assert.True(s == s2);
+			Assert.False(s == null);
+			Assert.True(null != s2);
 			Assert.Equal(36, s2.Version);
 			Assert.Equal(EStageIntervals._5_MIN, s2.Interval);
 			Assert.Equal(EGateControlFailureActions.Nothing, s2.GateControlFailureAction);

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using Garvevex.SCP;
 using Garvevex.SerialComm;
@@ -72,22 +75,27 @@ namespace SDRComm.Tests
 					CRC16.CRCBlock(ref check, rest);
 					Assert.Equal(0, check);
 
-					byte[] data = new byte[rest.Length - 2];
-					Array.Copy(rest, data, data.Length);
-					Array.Reverse(data);
-					byte[] reply = new byte[6 + data.Length + 2];
-					reply[0] = 0x55; reply[1] = head[1]; reply[2] = head[2]; reply[3] = head[3];
-					reply[4] = (byte)(data.Length >> 8); reply[5] = (byte)data.Length;
-					data.CopyTo(reply, 6);
-					ushort crc = 0;
-					CRC16.CRCBlock(ref crc, reply);
-					reply[reply.Length - 2] = (byte)(crc >> 8);
-					reply[reply.Length - 1] = (byte)(crc ^ (badCrc ? 1 : 0));
-					device.Write(reply);
+					device.Write(Reply(head, rest, badCrc));
 				}
 			});
 			t.Start();
 			return t;
+		}
+
+		private static byte[] Reply(byte[] head, byte[] rest, bool badCrc)
+		{
+			byte[] data = new byte[rest.Length - 2];
+			Array.Copy(rest, data, data.Length);
+			Array.Reverse(data);
+			byte[] reply = new byte[6 + data.Length + 2];
+			reply[0] = 0x55; reply[1] = head[1]; reply[2] = head[2]; reply[3] = head[3];
+			reply[4] = (byte)(data.Length >> 8); reply[5] = (byte)data.Length;
+			data.CopyTo(reply, 6);
+			ushort crc = 0;
+			CRC16.CRCBlock(ref crc, reply);
+			reply[reply.Length - 2] = (byte)(crc >> 8);
+			reply[reply.Length - 1] = (byte)(crc ^ (badCrc ? 1 : 0));
+			return reply;
 		}
 
 		[Fact]
@@ -123,6 +131,106 @@ namespace SDRComm.Tests
 			Assert.False(t.IsAlive);
 			port.Close();
 			device.Close();
+		}
+
+		[Fact]
+		public void TcpReplyFromAnIPv6AddressComesWholeInTwoParts()
+		{
+			TcpListener listener = new TcpListener(IPAddress.IPv6Loopback, 0);
+			listener.Start();
+			Thread t = new Thread(() =>
+			{
+				// Plays the device: the reply's header, then a moment later its data and CRC
+				Socket device = listener.AcceptSocket();
+				byte[] head = new byte[6];
+				device.Receive(head);
+				byte[] rest = new byte[(head[4] << 8 | head[5]) + 2];
+				device.Receive(rest);
+				byte[] reply = Reply(head, rest, false);
+				device.Send(reply, 6, SocketFlags.None);
+				Thread.Sleep(200);
+				device.Send(reply, 6, reply.Length - 6, SocketFlags.None);
+			});
+			t.Start();
+
+			SCPPortIP port = new SCPPortIP("::1", ((IPEndPoint)listener.LocalEndpoint).Port);
+			Assert.True(port.Open());
+			Packet request = new Packet(EOpcodes.OPCODE_SET_SDR_TIME);
+			request.AddString("a station name");
+			Packet reply = new Packet();
+			Assert.True(port.Send(request, reply));
+			Assert.Equal("eman noitats a", reply.GetString(1));
+			t.Join();
+			port.Close();
+			listener.Stop();
+		}
+
+		[Fact]
+		public void ConnectionResetByTheDeviceFailsTheSendAndReconnects()
+		{
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			new Thread(() =>
+			{
+				Socket device = listener.AcceptSocket();
+				device.LingerState = new LingerOption(true, 0);
+				device.Close();
+			}).Start();
+
+			SCPPortIP port = new SCPPortIP("127.0.0.1", ((IPEndPoint)listener.LocalEndpoint).Port);
+			port.ResponseTimeout = 300;
+			Assert.True(port.Open());
+			Thread.Sleep(200);
+			Assert.False(port.Send(new Packet(EOpcodes.OPCODE_HELLO_SDR), new Packet()));
+			Assert.True(port.IsOpen);
+			port.Close();
+			listener.Stop();
+		}
+
+		private class LineBreaksOncePort : SCPPort
+		{
+			private bool broken;
+
+			public LineBreaksOncePort()
+			{
+				isOpen = true;
+			}
+
+			public override bool Write(byte[] buffer)
+			{
+				if (!broken)
+				{
+					broken = true;
+					throw new IOException("the line broke");
+				}
+				return false;
+			}
+		}
+
+		[Fact]
+		public void SendThatThrowsLeavesTheNextSendFree()
+		{
+			SCPPort port = new LineBreaksOncePort();
+			Assert.Throws<IOException>(() => port.Send(new Packet(), new Packet()));
+
+			bool sent = true;
+			Thread t = new Thread(() => sent = port.Send(new Packet(), new Packet())) { IsBackground = true };
+			t.Start();
+			Assert.True(t.Join(5000));
+			Assert.False(sent);
+		}
+
+		[Fact]
+		public void PacketsCompareWithNullAndHashByContent()
+		{
+			Packet a = new Packet(EOpcodes.OPCODE_GET_SDR_STATUS, new byte[] { 1, 2, 3 });
+			Packet b = new Packet(EOpcodes.OPCODE_GET_SDR_STATUS, new byte[] { 1, 2, 3 });
+			Packet none = null;
+			Assert.True(a == b);
+			Assert.Single(new HashSet<Packet> { a, b });
+			Assert.False(a == none);
+			Assert.True(none != a);
+			Assert.True(none == null);
 		}
 
 		[Fact]

@@ -204,6 +204,7 @@ namespace Garvevex.SDRComm
         catch (InvalidStatusException except)
         {
           MessageBox.Show("The status received from the device was invalid (error: " + except.Message + "). Please try to get the status again.", "SDRComm", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+          return false;
         }
 
         this.status = status;

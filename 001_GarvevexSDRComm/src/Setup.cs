@@ -716,9 +716,14 @@ namespace Garvevex.SDRComm
 
 		public static bool operator == (Setup s1, Setup s2)
 		{
-			lock(s1)
+			if ((object)s1 == null || (object)s2 == null)
+				return (object)s1 == (object)s2;
+
+			// Lock the two in one order, whichever side each is on, so that two comparisons do not wait on each other
+			bool inOrder = System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(s1) <= System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(s2);
+			lock(inOrder ? s1 : s2)
 			{
-				lock(s2)
+				lock(inOrder ? s2 : s1)
 				{
 					if (s1.validityTag==s2.validityTag &&
 						s1.version==s2.version &&

@@ -64,7 +64,7 @@ namespace Garvevex.SCP
         public void AddData(byte[] newData)
         {
             if (this.data.Length == 0)
-                this.data = newData;
+                this.data = (byte[])newData.Clone();
             else
             {
                 // make a copy of old data
@@ -231,7 +231,7 @@ namespace Garvevex.SCP
         /// <returns>the int16 value</returns>
         public short GetINT16(int idx)
         {
-            if ((idx >= 0) && (idx < this.data.Length))
+            if ((idx >= 0) && (idx + 1 < this.data.Length))
             {
                 byte[] b = new byte[2];
                 b[1] = this.data[idx];
@@ -261,7 +261,7 @@ namespace Garvevex.SCP
         /// <returns>the unsigned int16 value</returns>
         public UInt16 GetUINT16(int idx)
         {
-            if ((idx >= 0) && (idx < this.data.Length))
+            if ((idx >= 0) && (idx + 1 < this.data.Length))
             {
                 byte[] b = new byte[2];
                 b[1] = this.data[idx];
@@ -291,7 +291,7 @@ namespace Garvevex.SCP
         /// <returns>the int32 value</returns>
         public int GetINT32(int idx)
         {
-            if ((idx >= 0) && (idx < this.data.Length))
+            if ((idx >= 0) && (idx + 3 < this.data.Length))
             {
                 byte[] b = new byte[4];
                 b[3] = this.data[idx];
@@ -325,7 +325,7 @@ namespace Garvevex.SCP
         /// <returns>the unsigned int32 value</returns>
         public UInt32 GetUINT32(int idx)
         {
-            if ((idx >= 0) && (idx < this.data.Length))
+            if ((idx >= 0) && (idx + 3 < this.data.Length))
             {
                 byte[] b = new byte[4];
                 b[3] = this.data[idx];
@@ -359,7 +359,7 @@ namespace Garvevex.SCP
         /// <returns>the float value</returns>
         public float GetFloat(int idx)
         {
-            if ((idx >= 0) && (idx < this.data.Length))
+            if ((idx >= 0) && (idx + 3 < this.data.Length))
             {
                 byte[] b = new byte[4];
                 b[3] = this.data[idx];
@@ -441,6 +441,9 @@ namespace Garvevex.SCP
         /// <returns>true if equal</returns>
         public static bool operator ==(Packet p1, Packet p2)
         {
+            if ((object)p1 == null || (object)p2 == null)
+                return ((object)p1 == (object)p2);
+
             if (p1.opcode == p2.opcode)
             {
                 if (p1.data.Length == p2.data.Length)
@@ -498,7 +501,10 @@ namespace Garvevex.SCP
         /// <returns>hash code</returns>
         public override int GetHashCode()
         {
-            return (this.data.GetHashCode() ^ (ushort)this.opcode);
+            int hash = (ushort)this.opcode;
+            foreach (byte b in this.data)
+                hash = hash * 31 + b;
+            return hash;
         }
 
         /// <summary>

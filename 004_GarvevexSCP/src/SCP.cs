@@ -41,18 +41,24 @@ namespace Garvevex.SCP
 
             if (SendLock.WaitOne())
             {
-                packetNumber++;
-
-                if (!SendOnce(packetToSend, packetReply))
+                try
                 {
-                    // send once again
-                    if (SendOnce(packetToSend, packetReply))
+                    packetNumber++;
+
+                    if (!SendOnce(packetToSend, packetReply))
+                    {
+                        // send once again
+                        if (SendOnce(packetToSend, packetReply))
+                            result = true;
+                    }
+                    else
                         result = true;
                 }
-                else
-                    result = true;
+                finally
+                {
+                    SendLock.ReleaseMutex();
+                }
             }
-            SendLock.ReleaseMutex();
 
             return result;
         }
@@ -327,10 +333,10 @@ namespace Garvevex.SCP
                 {
                     System.Net.IPHostEntry hostEntry = System.Net.Dns.GetHostEntry(this.ipAddress);
 
-                    System.Net.IPAddress ipAddress = hostEntry.AddressList[0];
+                    System.Net.IPAddress ipAddress = Array.Find(hostEntry.AddressList, a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) ?? hostEntry.AddressList[0];
 
                     System.Net.IPEndPoint ipEndPoint = new System.Net.IPEndPoint(ipAddress, this.ipPort);
-                    sckt = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
+                    sckt = new System.Net.Sockets.Socket(ipAddress.AddressFamily, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp);
 
                     try
                     {
@@ -349,6 +355,7 @@ namespace Garvevex.SCP
                     {
                     }
 
+                    sckt.Close();
                     System.Threading.Thread.Sleep(1000 * 1);
                 }
             }
@@ -369,7 +376,13 @@ namespace Garvevex.SCP
         {
             if (isOpen)
             {
-                sckt.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+                try
+                {
+                    sckt.Shutdown(System.Net.Sockets.SocketShutdown.Both);
+                }
+                catch (System.Net.Sockets.SocketException)
+                {
+                }
                 sckt.Close();
             }
 
@@ -412,14 +425,21 @@ namespace Garvevex.SCP
 
             try
             {
-                if (sckt.Available > 0)
+                // Wait for the whole buffer, as a serial port does, until the read timeouts pass
+                int amountRead = 0;
+                int start = Environment.TickCount;
+                long timeout = DetailedSettings.ReadTotalTimeoutConstant + (long)DetailedSettings.ReadTotalTimeoutMultiplier * buffer.Length;
+                while (amountRead < buffer.Length && Environment.TickCount - start < timeout)
                 {
-                    dtLastRx = DateTime.Now;
-                    int amountRead = sckt.Receive(buffer);
-                    return amountRead;
+                    if (sckt.Available > 0)
+                    {
+                        dtLastRx = DateTime.Now;
+                        amountRead += sckt.Receive(buffer, amountRead, buffer.Length - amountRead, System.Net.Sockets.SocketFlags.None);
+                    }
+                    else
+                        Thread.Sleep(1);
                 }
-
-                return 0;
+                return amountRead;
             }
             catch (ArgumentNullException)
             {
