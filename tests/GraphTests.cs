@@ -89,6 +89,32 @@ namespace SDRComm.Tests
 			Assert.True(firstY - lastY > (b - t) * 3 / 4, "line from y " + firstY + " to " + lastY);
 		}
 
+		static int CountPixels(Bitmap bmp, Color c)
+		{
+			int n = 0;
+			for (int x = 0; x < bmp.Width; x++)
+				for (int y = 0; y < bmp.Height; y++)
+					if (bmp.GetPixel(x, y).ToArgb() == c.ToArgb())
+						n++;
+			return n;
+		}
+
+		[Fact]
+		public void SymbolsTakeThePlotColourAfterItChanges()
+		{
+			Graph gr = NewGraph();
+			gr.Plots[0].PlotType = PlotType.Symbols;
+			gr.Plots[0].Symbol = Symbol.Square;
+			SetReadings(gr, 1, 5, 3, 7, 9);
+			Bitmap bmp = new Bitmap(230, 200);
+			gr.DrawToBitmap(bmp, new Rectangle(0, 0, 230, 200));
+
+			gr.Plots[0].Color = Color.Green;
+			bmp = new Bitmap(230, 200);
+			gr.DrawToBitmap(bmp, new Rectangle(0, 0, 230, 200));
+			Assert.True(CountPixels(bmp, Color.Green) > 40, "green pixels: " + CountPixels(bmp, Color.Green));
+		}
+
 		[Fact]
 		public void AutoScaleSetsTheLeftAxisToTheDataElseKeepsTheCallersRange()
 		{
@@ -151,6 +177,16 @@ namespace SDRComm.Tests
 			Assert.Equal(1, y.MinValue);
 			Assert.Equal(1000, y.MaxValue);
 			Assert.Equal(new[] { "1", "10", "100", "1000" }, Labels(y));
+
+			// A minimum that is no power of ten goes down to the one below it, not up to the next
+			YAxis five = new YAxis(5, 500, DateTime.Now, DateTime.Now, 4, 4, Color.Red, Color.Black, Color.Black, Color.Black, f, f, 0, "", "", LabelFormat.Default, AxisType.Normal, true, AxisPlacement.Left);
+			five.AxisType = AxisType.Log;
+			Assert.Equal(1, five.MinValue);
+			Assert.Equal(new[] { "1", "10", "100", "1000" }, Labels(five));
+			YAxis half = new YAxis(0.5, 50, DateTime.Now, DateTime.Now, 4, 4, Color.Red, Color.Black, Color.Black, Color.Black, f, f, 0, "", "", LabelFormat.Default, AxisType.Normal, true, AxisPlacement.Left);
+			half.AxisType = AxisType.Log;
+			Assert.Equal(0.1, half.MinValue);
+			Assert.Equal(100, half.MaxValue);
 		}
 
 		[Fact]

@@ -416,7 +416,7 @@ namespace Dratalin.GI
 			get{return m_labelPrecision;}
 			set
 			{
-				m_labelPrecision = System.Math.Min(value, 5);
+				m_labelPrecision = System.Math.Max(0, System.Math.Min(value, 5));
 				UpdateLabels();
 				NotifyControl();
 			}
@@ -797,7 +797,7 @@ namespace Dratalin.GI
 					{
 						// set the Min to a power of 10 at or below m_minValue
 						val = System.Math.Log10(m_minValue);
-						double rounded = System.Math.Floor(System.Math.Round(val, (int)System.Math.Abs(val)));
+						double rounded = System.Math.Floor(System.Math.Round(val, 10));
 					
 						if(val != rounded)
 						{

@@ -144,6 +144,7 @@ namespace Dratalin.GI
             set
             {
                 m_color = value;
+                m_init = false;
             }
         }
 
@@ -227,6 +228,7 @@ namespace Dratalin.GI
                 if (value != null)
                 {
                     m_SymbolBitmap = value;
+                    m_ownBitmap = false;
                 }
             }
         }
@@ -361,7 +363,10 @@ namespace Dratalin.GI
                 m_backColor = backColor;
                 if (m_Symbol != Symbol.Custom)
                 {
+                    if (m_ownBitmap)
+                        m_SymbolBitmap.Dispose();
                     m_SymbolBitmap = CreateSymbolBitmap(m_Symbol, backColor);
+                    m_ownBitmap = true;
                 }
             }
             m_init = true;
@@ -453,6 +458,7 @@ namespace Dratalin.GI
         /// </summary>
         protected Symbol m_Symbol = Symbol.Square;
         protected Image m_SymbolBitmap = null;
+        protected bool m_ownBitmap = false;
         protected bool m_init = false;
         protected Color m_backColor = Color.Empty;
         protected int m_lineWidth = 1;
