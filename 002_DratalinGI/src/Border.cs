@@ -72,7 +72,7 @@ namespace Dratalin.GI{
         g.FillRectangle(sb, bounds.Left, bounds.Top, m_BorderSize, bounds.Height);
 
         if(m_BorderStyle == BorderStyle.Fixed3D)
-          sb = new SolidBrush(m_BorderShadowColor);
+          sb.Color = m_BorderShadowColor;
 
         // bottom and right have a shadow only in 3d
         g.FillRectangle(sb, bounds.Left, bounds.Bottom - m_BorderSize, bounds.Width,  m_BorderSize);

@@ -189,7 +189,8 @@ namespace Dratalin.GI{
       }
 
       if(m_BackColor != Color.Empty)
-        g.FillRectangle(new SolidBrush(m_BackColor), m_legendRectangle);
+        using(SolidBrush back = new SolidBrush(m_BackColor))
+          g.FillRectangle(back, m_legendRectangle);
 
       int rx = m_legendRectangle.X+4;
       // Entries are laid out upward from the legend's bottom edge, so the rows sit at its bottom.
@@ -211,14 +212,16 @@ namespace Dratalin.GI{
           continue;
 
         if(m_LegendSymbol == Dratalin.GI.LegendSymbol.Square){
-          g.FillRectangle(new SolidBrush(m_SeriesColors[i]), rx,ry,8,8);
+          using(SolidBrush fill = new SolidBrush(m_SeriesColors[i]))
+            g.FillRectangle(fill, rx,ry,8,8);
           g.DrawRectangle(penBlack, rx, ry, 8, 8);
         }else if(m_LegendSymbol == Dratalin.GI.LegendSymbol.Lines){
           Pen linePen = new Pen(m_SeriesColors[i], 2);
           g.DrawLine(linePen, rx, ry+4, rx+8, ry+4);
           linePen.Dispose();
         }else{
-          g.FillEllipse(new SolidBrush(m_SeriesColors[i]), rx,ry,8,8);
+          using(SolidBrush fill = new SolidBrush(m_SeriesColors[i]))
+            g.FillEllipse(fill, rx,ry,8,8);
           g.DrawEllipse(penBlack, rx, ry, 8, 8);
         }
         // textoffset centers the text on the 8-pixel symbol; a 14-pixel row height gives (8 - 14)

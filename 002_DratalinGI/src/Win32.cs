@@ -264,6 +264,8 @@ namespace Dratalin.GI{
               bw.Write((byte)(b));
               bw.Write((byte)(g));
               bw.Write((byte)(r));
+              if(bpp == 32)
+                bw.Write((byte)0);
             }
           }            
 
