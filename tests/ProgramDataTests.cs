@@ -62,6 +62,8 @@ namespace SDRComm.Tests
 				other.Close();
 				Select(p, "tabData");
 				Assert.NotEmpty(ListNames(p));
+				// without CSV export the raw download stays at the download's file
+				Assert.True(new FileInfo(Environment.GetFolderPath(Environment.SpecialFolder.Personal) + "\\log.csv").Length > 0);
 				Assert.All(ListNames(p), n => Assert.Contains(n, new[] { "Stage", "Discharge", "Batt Voltage" }));
 				p.Run(f => p.Get<ComboBox>("cbViewData").SelectedIndex = 1);	// Events
 				Assert.Equal(new[] { "Password Change" }, ListNames(p));

@@ -177,6 +177,8 @@ namespace SDRComm.Tests
 				}
 				if (!handled.Add(f))
 					continue;
+				// a dialog shown again (the program keeps some) is handled again, even when no tick saw it hidden
+				f.VisibleChanged += (s, e) => { if (!f.Visible) handled.Remove(f); };
 				if (f.GetType() == messageBoxForm)
 				{
 					lock (Messages)

@@ -87,6 +87,17 @@ namespace SDRComm.Tests
 				Assert.Equal(ERatingTableTypes.LogLinear, s.RatingTableType);
 				Assert.Equal(24, s.ParshallFlumeWidth);
 				Assert.Equal(0.1f, s.GaugeHeightShift);
+
+				// the device is gone: no file is written
+				p.Server.Dispose();
+				InDialog<MoreDischargeDlg>(p, d =>
+				{
+					OnFileDialog(p, Path.Combine(dir, "lost.txt"));
+					ProgramHarness.Call(d, "OnBtnGetRatingTable", d, EventArgs.Empty);
+				});
+				p.Click("OnBtnMoreDischarge");
+				Assert.Contains("An error occurred getting the rating table.", p.Messages);
+				Assert.False(File.Exists(Path.Combine(dir, "lost.txt")));
 			}
 			Directory.Delete(dir, true);
 		}
@@ -94,7 +105,9 @@ namespace SDRComm.Tests
 		[Fact]
 		public void DitchMasterTabAndMoreSetTargetsMoveTheGateAndResetTheVolume()
 		{
+			Control.CheckForIllegalCrossThreadCalls = true;	// the gate position is shown from the UI thread
 			using (ProgramHarness p = new ProgramHarness(EDeviceTypes.DitchMaster))
+			try
 			{
 				p.Run(f =>
 				{
@@ -104,10 +117,13 @@ namespace SDRComm.Tests
 				});
 				Assert.Equal("Control interval must be between 1 and 300, inclusive. ", p.LastMessage);
 
-				string gateText = null, moving = null, moved = null, maxMessage = null;
+				string gateText = null, moving = null, moved = null, maxMessage = null, badTarget = null;
 				p.OnDialog<MoveGateDlg>(d => d.BeginInvoke((MethodInvoker)(() =>
 				{
 					TextBox position = p.Get<TextBox>("textGatePosition", d);
+					p.Get<TextBox>("textTarget", d).Text = "eighty";
+					ProgramHarness.Call(d, "OnClickSet", d, EventArgs.Empty);
+					badTarget = p.LastMessage;
 					p.Get<TextBox>("textTarget", d).Text = "80";
 					ProgramHarness.Call(d, "OnClickSet", d, EventArgs.Empty);
 					for (int i = 0; i < 50 && !(moved = position.Text).Contains("Stationary"); i++)
@@ -138,9 +154,13 @@ namespace SDRComm.Tests
 				});
 				p.Click("OnBtnMoreDitchMaster");
 				Assert.Equal("Value must be greater than or equal to 0. ", maxMessage);
+				Assert.Equal("An error occurred converting the value entered. Please try again.", badTarget);
+				Setup committed = p.DeviceSetup();	// Modify committed the dialog's pending changes
+				Assert.Equal(4f, committed.MaxGateHeight);
+				Assert.Equal(EGateControlFailureActions.Nothing, committed.GateControlFailureAction);
 				Assert.Matches(@"^Gate Control ON\r\nLevel \d+\.\d\d / 2\.50$", gateText);
 				Assert.Matches("Gate open [0-9]+% .*Moving", moving);
-				Assert.Equal("Gate open 80% 1.60ft Stationary", moved);
+				Assert.Equal("Gate open 80% 3.20ft Stationary", moved);
 
 				p.Answer(DialogResult.No);
 				p.Click("OnSendSetup");
@@ -160,10 +180,14 @@ namespace SDRComm.Tests
 				p.Click("OnSendSetup");
 				Assert.False(p.DeviceSetup().TargetWaterLevel);
 			}
+			finally
+			{
+				Control.CheckForIllegalCrossThreadCalls = false;
+			}
 		}
 
 		[Fact]
-		public void ModifyGateControlStopsOnATargetOfZeroOrLess()
+		public void ModifyGateControlStopsOnATargetOfZeroOrLessAndADismissedTargetKeepsTheOldOne()
 		{
 			using (ProgramHarness p = new ProgramHarness(EDeviceTypes.DitchMaster))
 			{
@@ -176,6 +200,25 @@ namespace SDRComm.Tests
 				p.Click("OnBtnMoreDitchMaster");
 				Assert.Equal("Target value must be greater than 0.", p.LastMessage);
 				Assert.Equal("OFF/0%/0.20", p.Text("textGateInfo"));
+
+				InDialog<MoreDitchMasterDlg>(p, d =>
+				{
+					// target level 3, start now, no stop time
+					p.Answer(DialogResult.OK, DialogResult.Yes);
+					p.OnDialog<GetValueDlg>(v => { ProgramHarness.Field<TextBox>(v, "textValue").Text = "3"; v.DialogResult = DialogResult.OK; });
+					p.Answer(DialogResult.No, DialogResult.No);
+					ProgramHarness.Call(d, "OnBtnModifyGateControl", d, EventArgs.Empty);
+					// commit, stop control, target discharge with its value dialog dismissed
+					p.Answer(DialogResult.OK, DialogResult.OK, DialogResult.No);
+					p.OnDialog<GetValueDlg>(v => v.DialogResult = DialogResult.Cancel);
+					p.Answer(DialogResult.No, DialogResult.No);
+					ProgramHarness.Call(d, "OnBtnModifyGateControl", d, EventArgs.Empty);
+				});
+				p.Click("OnBtnMoreDitchMaster");
+				Setup s = p.DeviceSetup();
+				Assert.False(s.TargetWaterLevel);
+				Assert.Equal(0.2f, s.TargetDischarge);
+				Assert.Equal(3f, s.TargetLevel);
 			}
 		}
 
@@ -240,6 +283,7 @@ namespace SDRComm.Tests
 				p.Click("OnToolsResetPassword");
 				Assert.Equal("The password has been reset.", p.LastMessage);
 
+				p.Run(f => p.Get<ComboBox>("cbInterval").SelectedIndex = (int)EStageIntervals._5_MIN);
 				p.OnDialog<DeviceSelectDlg>(d =>
 				{
 					Assert.Equal("DitchMaster", d.cbDevice.Text);
@@ -248,6 +292,7 @@ namespace SDRComm.Tests
 				});
 				p.Click("OnToolsChangeDeviceType");
 				Assert.Equal("The device type has been changed.", p.LastMessage);
+				Assert.Contains(p.Messages, m => m.StartsWith("Changes you've made to the setup will be lost!"));
 				Assert.Equal(EDeviceTypes.WaterMonitor, p.DeviceSetup().DeviceType);
 				Assert.Equal("Level:", p.Text("labelStage"));
 			}

@@ -145,6 +145,15 @@ namespace Garvevex.SDRCommPPC
 			this.Update();
 			downloader.Cancel();
 			converter.Cancel();
+			// The temporary download goes with the cancelled download
+			try
+			{
+				if (downloader.FileName != FileName)
+					File.Delete(downloader.FileName);
+			}
+			catch
+			{
+			}
 			Cursor.Current = Cursors.Default;
 			this.DialogResult = DialogResult.Cancel;
 		}
@@ -167,6 +176,7 @@ namespace Garvevex.SDRCommPPC
 					downloader.FileName = System.IO.Path.GetTempFileName();
 					if (ExportToCSV == false)
 					{
+						File.Delete(downloader.FileName);
 						downloader.FileName = FileName;
 					}
 					downloader.Span = Span;
@@ -302,8 +312,10 @@ namespace Garvevex.SDRCommPPC
 						//delete temp file
 						try
 						{
-							// Deletes the file the converter read; a failed delete is ignored.
-							File.Delete(downloader.FileName);
+							// Deletes the temporary file the converter read, not the raw download kept
+							// without CSV export; a failed delete is ignored.
+							if (downloader.FileName != FileName)
+								File.Delete(downloader.FileName);
 						}
 						catch
 						{

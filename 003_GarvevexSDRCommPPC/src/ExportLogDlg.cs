@@ -477,6 +477,7 @@ namespace Garvevex.SDRCommPPC
             {
                 if (DialogResult.No == MessageBox.Show("The file specified already exists. Overwrite file?", "SDRComm", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1))
                 {
+                    downloadLogDlg.Dispose();
                     return;
                 }
                 else
@@ -492,6 +493,7 @@ namespace Garvevex.SDRCommPPC
                     {
                         //unable to open the file so inform the user
                         MessageBox.Show("The file specified could not be opened for writing. It may be in use.", "SDRComm", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1);
+                        downloadLogDlg.Dispose();
                         return;
                     }
                 }
@@ -628,6 +630,7 @@ namespace Garvevex.SDRCommPPC
                 textDir.Text      = Path.GetDirectoryName(fDlg.FileName);
                 textFileName.Text = Path.GetFileName(fDlg.FileName);
             }
+            fDlg.Dispose();
         }
     }
 }

@@ -1537,7 +1537,7 @@ namespace Garvevex.SDRCommPPC
 				UpdateSetupFields();
 				inhibitPeriodicUpdate = false;
 			}
-
+			open.Dispose();
 		}
 
 		private void OnToolsAboutSDRComm(object sender, System.EventArgs e)

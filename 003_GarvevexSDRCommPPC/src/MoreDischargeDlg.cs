@@ -300,20 +300,27 @@ namespace Garvevex.SDRCommPPC
 				// open file
 				try
 				{
-					writer = new StreamWriter(fileDlg.FileName, false, System.Text.Encoding.ASCII);	// overwrite any existing file
-
 					float[,] array;
 					int numElements;
 
 					// get the rating table from the DataLogger
 					if (sdrCore.GetRatingTable(out array, out numElements))
 					{
+						writer = new StreamWriter(fileDlg.FileName, false, System.Text.Encoding.ASCII);	// overwrite any existing file
 						for (int i=0; i<numElements; i++)
 						{
 							// Pairs are written as x, y on one line each, which is the same comma
 							// and newline layout the send handler splits on.
 							writer.WriteLine("{0}, {1}", array[i, 0], array[i, 1]);	// separate each pair by a new line
 						}
+					}
+					else
+					{
+						// the file is left as it was
+						Cursor.Current = Cursors.Default;
+						System.Windows.Forms.MessageBox.Show("An error occurred getting the rating table.", "SDRComm",
+							MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1);
+						return;
 					}
 					writer.Flush();
 					writer.Close();

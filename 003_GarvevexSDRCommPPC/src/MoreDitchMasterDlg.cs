@@ -321,6 +321,7 @@ namespace Garvevex.SDRCommPPC
                     sdrCore.SetGateControl(false);
                     // Refreshes the summary at once, because control stays stopped even if a later
                     // prompt is cancelled.
+                    sdrCore.FetchStatus();
                     UpdateGateControlDescription();
                 }
                 else
@@ -350,6 +351,8 @@ namespace Garvevex.SDRCommPPC
                 target_water_level = true;
             else
                 target_water_level = false;
+            // A dismissed value dialog keeps the existing target of the kind chosen
+            target_level = target_water_level == true ? sdrCore.Setup.TargetLevel : sdrCore.Setup.TargetDischarge;
 
             // A single dialog instance is reused for the target, start-time and stop-time prompts.
             GetValueDlg dlg = new GetValueDlg();
@@ -485,9 +488,11 @@ namespace Garvevex.SDRCommPPC
 
             // build new setup
             Setup setup = new Setup();
-            // Copying first keeps every setting not edited here, including the unsaved height and
-            // failure action the first prompt warned about.
+            // Copying first keeps every setting not edited here; the height and failure action
+            // edited in this dialog are the pending changes the first prompt commits.
             sdrCore.Setup.CopyTo(setup);
+            setup.MaxGateHeight = Convert.ToSingle(textMaxGateHeight.Text);
+            setup.GateControlFailureAction = (EGateControlFailureActions)((ushort)cbGateFailureAction.SelectedIndex);
             setup.TargetWaterLevel = target_water_level;
             if (target_water_level == true)
             {
@@ -549,8 +554,9 @@ namespace Garvevex.SDRCommPPC
             MoveGateDlg dlg = new MoveGateDlg(sdrCore);
             dlg.ShowDialog();
             // The gate may have moved and control may have been stopped, so Status is reloaded
-            // after the dialog closes.
+            // after the dialog closes, and the summary with it.
             sdrCore.FetchStatus();
+            UpdateGateControlDescription();
         }
         #endregion
 

@@ -174,7 +174,9 @@ namespace Garvevex.SDRCommPPC
       {
         if( sdrCore.Status.DeviceType == EDeviceTypes.DitchMaster )
         {
-          textGatePosition.Text = sdrCore.GetGatePosition( true );
+          // Set on the UI thread, without waiting for it, as OnClosing holds it until this thread ends
+          string position = sdrCore.GetGatePosition( true );
+          BeginInvoke( (MethodInvoker)delegate { textGatePosition.Text = position; } );
         }
 
         Thread.Sleep( 750 );
@@ -199,11 +201,13 @@ namespace Garvevex.SDRCommPPC
 
       try
       {
-        // An entry that does not parse leaves val at 0, and that value is still sent.
+        // An entry that does not parse is reported, and nothing is sent.
         val = Convert.ToSingle( textTarget.Text );
       }
       catch
       {
+        MessageBox.Show( "An error occurred converting the value entered. Please try again.", "SDRComm" );
+        return;
       }
 
       if( rbFeet.Checked )

@@ -83,6 +83,8 @@ namespace Garvevex.SDRCommPPC
     /// </summary>
     protected override void Dispose( bool disposing )
     {
+      if( disposing )
+        inputPanel.Dispose();
       base.Dispose( disposing );
     }
     #region Windows Form Designer generated code

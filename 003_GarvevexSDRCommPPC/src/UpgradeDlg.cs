@@ -49,6 +49,11 @@ namespace Garvevex.SDRCommPPC
 		/// </summary>
 		protected override void Dispose(bool disposing)
 		{
+            if (disposing)
+            {
+                progressTimer.Tick -= new EventHandler(TimerEventProcessor);
+                progressTimer.Dispose();
+            }
             base.Dispose(disposing);
 		}
 

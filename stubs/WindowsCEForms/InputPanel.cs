@@ -4,7 +4,7 @@
  */
 namespace Microsoft.WindowsCE.Forms
 {
-	public class InputPanel
+	public class InputPanel : System.ComponentModel.Component
 	{
 		private bool enabled;
 
