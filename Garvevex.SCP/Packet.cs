@@ -167,9 +167,9 @@ namespace Garvevex.SCP
         {
             byte[] temp = new byte[1];
             if (b)
-                temp[0] = (byte)1;
+                temp[0] = 1;
             else
-                temp[0] = (byte)0;
+                temp[0] = 0;
             this.AddData(temp);
         }
 
@@ -220,7 +220,7 @@ namespace Garvevex.SCP
         public void AddUINT8(byte by)
         {
             byte[] temp = new byte[1];
-            temp[0] = (byte)by;
+            temp[0] = by;
             this.AddData(temp);
         }
 

@@ -9,8 +9,8 @@ namespace Garvevex.SCP
 {
     public class SCPPort : Port
     {
-        protected const byte header     = (byte)170;
-        protected const byte respHeader = (byte)85;
+        protected const byte header     = 170;
+        protected const byte respHeader = 85;
 
         protected byte packetNumber;
 
@@ -119,8 +119,7 @@ namespace Garvevex.SCP
             byte by;
             byte[] output = new byte[6 + packetToSend.ByteCount + 2];
             int index = 0;
-            uint n = this.NumberBytesInputBuffer();
-            if (n > 0)
+            if (this.NumberBytesInputBuffer() > 0)
                 this.FlushInput();
             CRC16.CRCByte(ref crc, SCPPort.header);
             output[index++] = SCPPort.header;
@@ -132,10 +131,10 @@ namespace Garvevex.SCP
             by = (byte)((ushort)packetToSend.Opcode);
             CRC16.CRCByte(ref crc, by);
             output[index++] = by;
-            by = (byte)((ushort)packetToSend.ByteCount >> 8);
+            by = (byte)(packetToSend.ByteCount >> 8);
             CRC16.CRCByte(ref crc, by);
             output[index++] = by;
-            by = (byte)((ushort)packetToSend.ByteCount);
+            by = (byte)packetToSend.ByteCount;
             CRC16.CRCByte(ref crc, by);
             output[index++] = by;
             CRC16.CRCBlock(ref crc, packetToSend.data);
@@ -179,10 +178,10 @@ namespace Garvevex.SCP
             // opcode
             if (!GetByteCRC(out by, ref crc))
                 return false;
-            EOpcodes opcode = (EOpcodes)(ushort)((ushort)by << 8);
+            EOpcodes opcode = (EOpcodes)(by << 8);
             if (!GetByteCRC(out by, ref crc))
                 return false;
-            opcode = (EOpcodes)((ushort)opcode | (ushort)by);
+            opcode = (EOpcodes)((ushort)opcode | by);
             packetReply.Opcode = opcode;
 
             // byte count
@@ -192,11 +191,11 @@ namespace Garvevex.SCP
             ushort bytes = (ushort)(by << 8);
             if (!GetByteCRC(out by, ref crc))
                 return false;
-            bytes |= (ushort)by;
+            bytes |= by;
 
             if (bytes != 0)
             {
-                byte[] data = new byte[(int)bytes];
+                byte[] data = new byte[bytes];
                 ushort read = (ushort)this.Read(data);
                 CRC16.CRCBlock(ref crc, data);
                 if (bytes != read)
@@ -504,7 +503,7 @@ namespace Garvevex.SCP
             if (isOpen)
                 return (uint)sckt.Available;
             else
-                return ((uint)0);
+                return 0;
         }
 
         /// <summary>
@@ -521,18 +520,9 @@ namespace Garvevex.SCP
         /// </summary>
         public override void FlushInput()
         {
-            int n = (int)NumberBytesInputBuffer();
-            byte[] by = new byte[n];
+            byte[] by = new byte[NumberBytesInputBuffer()];
 
             this.Read(by);
-            if (n > 0)
-            {
-                System.Diagnostics.Debug.IndentLevel++;
-                for (int i = 0; i < n; i++)
-                {
-                }
-                System.Diagnostics.Debug.IndentLevel--;
-            }
         }
 
         public override void FlushOutput()

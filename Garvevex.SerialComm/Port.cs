@@ -269,7 +269,7 @@ namespace Garvevex.SerialComm
 
 		private Stream Stream
 		{
-			get { return serial != null ? serial.BaseStream : (Stream)line; }
+			get { return serial != null ? serial.BaseStream : line; }
 		}
 
 		private int BytesWaiting()
