@@ -181,21 +181,21 @@ namespace Garvevex.SDRCommPPC
       // Clears any zoom left from the previous series so the new data starts at full extent.
       gr.ZoomNormal();
 
-      ELogEntryTypes lft = ELogEntryTypes.STAGE;
+      ELogEntryTypes entryType = ELogEntryTypes.STAGE;
 
       // The index order must match the items added in InitializeComponent; the Volume item draws
       // DAILY_VOLUME entries, and an index of -1 keeps the Stage default.
       switch (cbSeries.SelectedIndex)
       {
-        case 0 : lft = ELogEntryTypes.STAGE;
+        case 0 : entryType = ELogEntryTypes.STAGE;
           gr.Title.Text = "Stage"; break;
-        case 1 : lft = ELogEntryTypes.DAILY_STAGE;
+        case 1 : entryType = ELogEntryTypes.DAILY_STAGE;
           gr.Title.Text = "Daily Stage"; break;
-        case 2 : lft = ELogEntryTypes.DISCHARGE;
+        case 2 : entryType = ELogEntryTypes.DISCHARGE;
           gr.Title.Text = "Discharge"; break;
-        case 3 : lft = ELogEntryTypes.DAILY_VOLUME;
+        case 3 : entryType = ELogEntryTypes.DAILY_VOLUME;
           gr.Title.Text = "Volume"; break;
-        case 4 : lft = ELogEntryTypes.BATTERY_VOLTAGE;
+        case 4 : entryType = ELogEntryTypes.BATTERY_VOLTAGE;
           gr.Title.Text = "Battery Voltage"; break;
       }
 
@@ -206,7 +206,7 @@ namespace Garvevex.SDRCommPPC
       // pass fills them.
       for (index = 0; index < logEntries.Count; index++)
       {
-        if (logEntries[index].Type == lft)
+        if (logEntries[index].Type == entryType)
         {
           count++;
         }
@@ -224,7 +224,7 @@ namespace Garvevex.SDRCommPPC
 
       for (int i = 0; i < logEntries.Count; i++)
       {
-        if (logEntries[i].Type == lft)
+        if (logEntries[i].Type == entryType)
         {
           xval[index] = logEntries[i].Time;
           yval[0,index] = logEntries[i].Reading;

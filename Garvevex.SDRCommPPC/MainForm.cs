@@ -40,7 +40,7 @@ namespace Garvevex.SDRCommPPC
 		private System.Windows.Forms.MenuItem menuOptions;
 		private System.Windows.Forms.MenuItem menuOptionsSetCommPort;
 		private bool connected;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem menuTools;
 		private System.Windows.Forms.MenuItem menuItem8;
 		private System.Windows.Forms.MenuItem menuToolsAboutSDRComm;
 		private bool inhibitChangeDetect;
@@ -119,7 +119,7 @@ namespace Garvevex.SDRCommPPC
 		private System.Windows.Forms.Label labelStage2;
 		private System.Windows.Forms.Button btnSetStage2;
 		private System.Windows.Forms.TextBox textStage2;
-		private System.Windows.Forms.MenuItem menuItem4;
+		private System.Windows.Forms.MenuItem menuToolsSetTime;
 		private System.Windows.Forms.MenuItem menuItem5;
 		private System.Windows.Forms.MenuItem menuRefresh;
 		private System.Windows.Forms.Label labelGateInfo;
@@ -196,7 +196,7 @@ namespace Garvevex.SDRCommPPC
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
 			this.menuFile = new System.Windows.Forms.MenuItem();
 			this.menuFileExit = new System.Windows.Forms.MenuItem();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
+			this.menuTools = new System.Windows.Forms.MenuItem();
 			this.menuToolsGetSDRVersion = new System.Windows.Forms.MenuItem();
 			this.menuToolsUpgradeFirmware = new System.Windows.Forms.MenuItem();
 			this.menuItem3 = new System.Windows.Forms.MenuItem();
@@ -204,7 +204,7 @@ namespace Garvevex.SDRCommPPC
 			this.menuToolsResetPassword = new System.Windows.Forms.MenuItem();
 			this.menuToolsChangeDeviceType = new System.Windows.Forms.MenuItem();
 			this.menuItem8 = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
+			this.menuToolsSetTime = new System.Windows.Forms.MenuItem();
 			this.menuItem5 = new System.Windows.Forms.MenuItem();
 			this.menuToolsAboutSDRComm = new System.Windows.Forms.MenuItem();
 			this.menuOptions = new System.Windows.Forms.MenuItem();
@@ -330,7 +330,7 @@ namespace Garvevex.SDRCommPPC
 			// mainMenu1
 			// 
 			this.mainMenu1.MenuItems.Add(this.menuFile);
-			this.mainMenu1.MenuItems.Add(this.menuItem1);
+			this.mainMenu1.MenuItems.Add(this.menuTools);
 			this.mainMenu1.MenuItems.Add(this.menuOptions);
 			this.mainMenu1.MenuItems.Add(this.menuRefresh);
 			// 
@@ -344,19 +344,19 @@ namespace Garvevex.SDRCommPPC
 			this.menuFileExit.Text = "Exit";
 			this.menuFileExit.Click += new System.EventHandler(this.OnFileExit);
 			// 
-			// menuItem1
+			// menuTools
 			// 
-			this.menuItem1.MenuItems.Add(this.menuToolsGetSDRVersion);
-			this.menuItem1.MenuItems.Add(this.menuToolsUpgradeFirmware);
-			this.menuItem1.MenuItems.Add(this.menuItem3);
-			this.menuItem1.MenuItems.Add(this.menuToolsSetSetupDefault);
-			this.menuItem1.MenuItems.Add(this.menuToolsResetPassword);
-			this.menuItem1.MenuItems.Add(this.menuToolsChangeDeviceType);
-			this.menuItem1.MenuItems.Add(this.menuItem8);
-			this.menuItem1.MenuItems.Add(this.menuItem4);
-			this.menuItem1.MenuItems.Add(this.menuItem5);
-			this.menuItem1.MenuItems.Add(this.menuToolsAboutSDRComm);
-			this.menuItem1.Text = "Tools";
+			this.menuTools.MenuItems.Add(this.menuToolsGetSDRVersion);
+			this.menuTools.MenuItems.Add(this.menuToolsUpgradeFirmware);
+			this.menuTools.MenuItems.Add(this.menuItem3);
+			this.menuTools.MenuItems.Add(this.menuToolsSetSetupDefault);
+			this.menuTools.MenuItems.Add(this.menuToolsResetPassword);
+			this.menuTools.MenuItems.Add(this.menuToolsChangeDeviceType);
+			this.menuTools.MenuItems.Add(this.menuItem8);
+			this.menuTools.MenuItems.Add(this.menuToolsSetTime);
+			this.menuTools.MenuItems.Add(this.menuItem5);
+			this.menuTools.MenuItems.Add(this.menuToolsAboutSDRComm);
+			this.menuTools.Text = "Tools";
 			// 
 			// menuToolsGetSDRVersion
 			// 
@@ -391,10 +391,10 @@ namespace Garvevex.SDRCommPPC
 			// 
 			this.menuItem8.Text = "-";
 			// 
-			// menuItem4
+			// menuToolsSetTime
 			// 
-			this.menuItem4.Text = "Set time...";
-			this.menuItem4.Click += new System.EventHandler(this.OnToolsSetTime);
+			this.menuToolsSetTime.Text = "Set time...";
+			this.menuToolsSetTime.Click += new System.EventHandler(this.OnToolsSetTime);
 			// 
 			// menuItem5
 			// 
@@ -1622,7 +1622,7 @@ namespace Garvevex.SDRCommPPC
 
 			if (DialogResult.OK == deviceSelectDlg.ShowDialog())
 			{
-				newDeviceType = (EDeviceTypes)((byte)deviceSelectDlg.cbDevice.SelectedIndex);
+				newDeviceType = (EDeviceTypes)deviceSelectDlg.cbDevice.SelectedIndex;
 
 				if (newDeviceType != currentDeviceType)
 				{
@@ -2182,7 +2182,7 @@ namespace Garvevex.SDRCommPPC
 				menuToolsChangeDeviceType.Enabled = false;
 
 			bool isDitch = (sdrCore.Setup.DeviceType == EDeviceTypes.DitchMaster);
-			bool isFlow = (sdrCore.Setup.DeviceType == EDeviceTypes.WaterMonitor);
+			bool isWaterMonitor = (sdrCore.Setup.DeviceType == EDeviceTypes.WaterMonitor);
 
 			//device specific control stuff
 			if(isDitch)
@@ -2201,7 +2201,7 @@ namespace Garvevex.SDRCommPPC
 				cbUnits.Show();
 			}
 
-			if (isFlow)
+			if (isWaterMonitor)
 			{
 				labelWDID.Hide();
 				textWDID.Hide();
@@ -2238,7 +2238,7 @@ namespace Garvevex.SDRCommPPC
 			btnSetStage.Enabled = !(sdrCore.Setup.SensorType == ESensorTypes.Unset);
 			btnSetStage2.Enabled = sdrCore.Setup.SecondarySensorEnable && !(sdrCore.Setup.SensorType2 == ESensorTypes.Unset);
 
-			if (isDitch || isFlow)
+			if (isDitch || isWaterMonitor)
 			{
 				labelStageRightDigits.Text = "Level right digits:";
 				labelUnits.Text = "Level units:";
@@ -2302,7 +2302,7 @@ namespace Garvevex.SDRCommPPC
 			moreSetupDlg.sensor2Dlg.SetContent();
 
 			//setup in sync
-			if (sdrCore.Setup.Version <= 36)
+			if (sdrCore.Setup.Version <= Setup.defaultEEPROMVersion)
 			{
 				pbSetupStatus1.Image = (Image)rm.GetObject("pbCheckBox.Image");
 				labelSetupStatus1.Text = "Setup is in-sync with device.";
@@ -2735,9 +2735,9 @@ namespace Garvevex.SDRCommPPC
 				setup.FixedGateArea = moreDischargeDlg.checkGateAreaFixed.Checked;
 				setup.GateArea = Convert.ToSingle(moreDischargeDlg.textGateArea.Text);
 				setup.RatingTableType = (ERatingTableTypes)
-					((ushort)moreDischargeDlg.cbTableType.SelectedIndex);
+					moreDischargeDlg.cbTableType.SelectedIndex;
 
-				setup.TargetWaterLevel = (cbTarget.SelectedIndex == 0) ? true : false;
+				setup.TargetWaterLevel = (cbTarget.SelectedIndex == 0);
 				setup.MinDitchLevel = Convert.ToSingle(textDitchLevel.Text);
 				setup.StartupGateHeight = (Byte) Convert.ToInt32(textStartupGateHeight.Text);
 				setup.KFactor = Convert.ToSingle(textKFactor.Text);
@@ -2745,15 +2745,15 @@ namespace Garvevex.SDRCommPPC
 				setup.GateControlInterval = Convert.ToInt32(textControlInterval.Text);
 				setup.GateWidth = Convert.ToSingle(textGateWidth.Text);
 				setup.MaxGateHeight = Convert.ToSingle(moreDitchMasterDlg.textMaxGateHeight.Text);
-				setup.GateControlFailureAction = (EGateControlFailureActions) ((ushort)
-					moreDitchMasterDlg.cbGateFailureAction.SelectedIndex);
+				setup.GateControlFailureAction = (EGateControlFailureActions)
+					moreDitchMasterDlg.cbGateFailureAction.SelectedIndex;
 				//end of new stuff
 
 				//sensor params
 				setup.SensorType = moreSetupDlg.sensor1Dlg.currentType;
 				setup.SensorAveragingTime = Convert.ToInt32(moreSetupDlg.sensor1Dlg.textAveragingTime.Text);
-				setup.RotationDirection = (ERotationDirections) ((byte) moreSetupDlg.sensor1Dlg.cbRotation.SelectedIndex);
-				setup.WheelSize = (EWheelSizes) ((byte) moreSetupDlg.sensor1Dlg.cbWheelSize.SelectedIndex);
+				setup.RotationDirection = (ERotationDirections) moreSetupDlg.sensor1Dlg.cbRotation.SelectedIndex;
+				setup.WheelSize = (EWheelSizes) moreSetupDlg.sensor1Dlg.cbWheelSize.SelectedIndex;
 				setup.AnalogWarmup = Convert.ToInt32(moreSetupDlg.sensor1Dlg.textWarmup.Text);
 				setup.Slope = Convert.ToSingle(moreSetupDlg.sensor1Dlg.textSlope.Text);
 				setup.Offset = Convert.ToSingle(moreSetupDlg.sensor1Dlg.textOffset.Text);
@@ -2763,8 +2763,8 @@ namespace Garvevex.SDRCommPPC
 
 				setup.SensorType2 = moreSetupDlg.sensor2Dlg.currentType;
 				setup.SensorAveragingTime2 = Convert.ToInt32(moreSetupDlg.sensor2Dlg.textAveragingTime.Text);
-				setup.RotationDirection2 = (ERotationDirections) ((byte) moreSetupDlg.sensor2Dlg.cbRotation.SelectedIndex);
-				setup.WheelSize2 = (EWheelSizes) ((byte) moreSetupDlg.sensor2Dlg.cbWheelSize.SelectedIndex);
+				setup.RotationDirection2 = (ERotationDirections) moreSetupDlg.sensor2Dlg.cbRotation.SelectedIndex;
+				setup.WheelSize2 = (EWheelSizes) moreSetupDlg.sensor2Dlg.cbWheelSize.SelectedIndex;
 				setup.AnalogWarmup2 = Convert.ToInt32(moreSetupDlg.sensor2Dlg.textWarmup.Text);
 				setup.Slope2 = Convert.ToSingle(moreSetupDlg.sensor2Dlg.textSlope.Text);
 				setup.Offset2 = Convert.ToSingle(moreSetupDlg.sensor2Dlg.textOffset.Text);
@@ -2854,7 +2854,7 @@ namespace Garvevex.SDRCommPPC
 
 		private void ValidateStageRightDigits(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			int num = -1;
+			int rightDigits = -1;
 			e.Cancel = false;
 
 			if (textStageRightDigits.Text == "Disconnected")
@@ -2862,14 +2862,14 @@ namespace Garvevex.SDRCommPPC
 
 			try
 			{
-				num = Convert.ToInt32(textStageRightDigits.Text);
+				rightDigits = Convert.ToInt32(textStageRightDigits.Text);
 			}
 			catch
 			{
 				e.Cancel = true;
 			}
 
-			if (num < 0 || num > 7)
+			if (rightDigits < 0 || rightDigits > 7)
 				e.Cancel = true;
 
 			if (e.Cancel)
@@ -2878,7 +2878,7 @@ namespace Garvevex.SDRCommPPC
 
 		private void ValidateGateControlInterval(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			int width = -1;
+			int interval = -1;
 			e.Cancel = false;
 
 			if (textControlInterval.Text == "Disconnected")
@@ -2886,14 +2886,14 @@ namespace Garvevex.SDRCommPPC
 
 			try
 			{
-				width = Convert.ToInt32(textControlInterval.Text);
+				interval = Convert.ToInt32(textControlInterval.Text);
 			}
 			catch
 			{
 				e.Cancel = true;
 			}
 
-			if (width < 1 || width > 300)
+			if (interval < 1 || interval > 300)
 				e.Cancel = true;
 
 			if (e.Cancel)
@@ -2902,7 +2902,7 @@ namespace Garvevex.SDRCommPPC
 
 		private void ValidatePositive(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			float width = -1;
+			float value = -1;
 			e.Cancel = false;
 			TextBox tb = (TextBox) sender;
 
@@ -2911,14 +2911,14 @@ namespace Garvevex.SDRCommPPC
 
 			try
 			{
-				width = Convert.ToSingle(tb.Text);
+				value = Convert.ToSingle(tb.Text);
 			}
 			catch
 			{
 				e.Cancel = true;
 			}
 
-			if (width <= 0)
+			if (value <= 0)
 				e.Cancel = true;
 
 			if (e.Cancel)
@@ -2927,7 +2927,7 @@ namespace Garvevex.SDRCommPPC
 
 		private void ValidatePositiveOrZero(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			float width = -1;
+			float value = -1;
 			e.Cancel = false;
 			TextBox tb = (TextBox) sender;
 
@@ -2936,14 +2936,14 @@ namespace Garvevex.SDRCommPPC
 
 			try
 			{
-				width = Convert.ToSingle(tb.Text);
+				value = Convert.ToSingle(tb.Text);
 			}
 			catch
 			{
 				e.Cancel = true;
 			}
 
-			if (width < 0)
+			if (value < 0)
 				e.Cancel = true;
 
 			if (e.Cancel)
@@ -2952,7 +2952,7 @@ namespace Garvevex.SDRCommPPC
 
 		private void ValidateStartupHeight(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			int width = -1;
+			int height = -1;
 			e.Cancel = false;
 
 			if (textStartupGateHeight.Text == "Disconnected")
@@ -2960,14 +2960,14 @@ namespace Garvevex.SDRCommPPC
 
 			try
 			{
-				width = Convert.ToInt32(textStartupGateHeight.Text);
+				height = Convert.ToInt32(textStartupGateHeight.Text);
 			}
 			catch
 			{
 				e.Cancel = true;
 			}
 
-			if (width < 0 || width > 100)
+			if (height < 0 || height > 100)
 				e.Cancel = true;
 
 			if (e.Cancel)

@@ -228,7 +228,7 @@ namespace Garvevex.SDRCommPPC
                 {
                     // Only hours and minutes are shown, so a stop time of 18:05:40 reads "Control
                     // ON till 18:05".
-                    time = (TimeSpan)sdrCore.Status.AutoOffTime;
+                    time = sdrCore.Status.AutoOffTime;
                     textGateControl2.Text = string.Format("Control ON till {0}:{1}", time.Hours.ToString("00"), time.Minutes.ToString("00"));
                 }
                 else
@@ -253,7 +253,7 @@ namespace Garvevex.SDRCommPPC
             {
                 if (sdrCore.Status.AutoStartEnable == true)
                 {
-                    time = (TimeSpan)sdrCore.Status.AutoStartTime;
+                    time = sdrCore.Status.AutoStartTime;
                     textGateControl2.Text = string.Format("Scheduled for {0}:{1}", time.Hours.ToString("00"), time.Minutes.ToString("00"));
                 }
                 else
@@ -400,8 +400,7 @@ namespace Garvevex.SDRCommPPC
                     {
                         // Only the time of day is kept from the parsed text, so "6:30" becomes
                         // 06:30:00 and any date part is dropped.
-                        DateTime dtTemp = Convert.ToDateTime(dlg.textValue.Text);
-                        auto_start_time = dtTemp.TimeOfDay;
+                        auto_start_time = Convert.ToDateTime(dlg.textValue.Text).TimeOfDay;
                     }
                     catch
                     {
@@ -467,11 +466,11 @@ namespace Garvevex.SDRCommPPC
             if (repeat_daily == true)
             {
                 // Estimates the unit's clock by removing the stored offset from local time.
-                DateTime aeonDT = DateTime.Now - sdrCore.Status.TimeDelta;
+                DateTime unitNow = DateTime.Now - sdrCore.Status.TimeDelta;
                 // The strict comparison means an overnight schedule (stop earlier than start)
                 // never matches, so no start-now prompt is shown for it.
-                if ((aeonDT.TimeOfDay > auto_start_time) &&
-                    (aeonDT.TimeOfDay < auto_shutoff_time))
+                if ((unitNow.TimeOfDay > auto_start_time) &&
+                    (unitNow.TimeOfDay < auto_shutoff_time))
                 {
                     result = MessageBox.Show("Would you like to start now? (\"No\" waits till tomorrow)",
                         "SDRComm", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
@@ -492,7 +491,7 @@ namespace Garvevex.SDRCommPPC
             // edited in this dialog are the pending changes the first prompt commits.
             sdrCore.Setup.CopyTo(setup);
             setup.MaxGateHeight = Convert.ToSingle(textMaxGateHeight.Text);
-            setup.GateControlFailureAction = (EGateControlFailureActions)((ushort)cbGateFailureAction.SelectedIndex);
+            setup.GateControlFailureAction = (EGateControlFailureActions)cbGateFailureAction.SelectedIndex;
             setup.TargetWaterLevel = target_water_level;
             if (target_water_level == true)
             {

@@ -17,7 +17,7 @@ namespace Garvevex.SDRCommPPC
 	public class MoveGateDlg : System.Windows.Forms.Form
 	{
 		private Garvevex.SDRComm.SDRCore sdrCore;
-		private System.Threading.Thread t;
+		private System.Threading.Thread gatePositionThread;
 		/// <summary>
 		/// Shared stop flag: OnClosing sets it to true, and the polling thread sets it back to
 		/// false as it exits.
@@ -163,9 +163,9 @@ namespace Garvevex.SDRCommPPC
       textTarget.Text = sdrCore.Status.GatePosition.ToString( "00" );
       rbPercent.Checked = true;
 
-      t = new Thread( new ThreadStart( UpdateGatePositionThread ) );
-      t.Priority = System.Threading.ThreadPriority.BelowNormal;
-      t.Start();
+      gatePositionThread = new Thread( new ThreadStart( UpdateGatePositionThread ) );
+      gatePositionThread.Priority = System.Threading.ThreadPriority.BelowNormal;
+      gatePositionThread.Start();
     }
 
     private void UpdateGatePositionThread()
