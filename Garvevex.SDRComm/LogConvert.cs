@@ -511,9 +511,7 @@ namespace Garvevex.SDRComm
 					LogEntry le;
 					try
 					{
-						byte[] raw;
-						raw = br.ReadBytes(LogEntry.SizeOfLogEntry);
-						le = new LogEntry(raw, setup.StageRightDigits);
+						le = new LogEntry(br.ReadBytes(LogEntry.SizeOfLogEntry), setup.StageRightDigits);
 					}
 					catch(ApplicationException ex)
 					{

@@ -223,20 +223,17 @@ namespace Garvevex.SDRComm
 		protected void Download()
 		{
 			byte[] timeFilter = new byte[7];
-			Packet logSendPacket, txpacket;
-
-			// Reference to allow optional 0 parameter as a Byte[] object
-			byte[] b = timeFilter;
+			Packet logSendPacket, replyPacket;
 
 			// Construct packet to send to the device
 			logSendPacket = new Packet(EOpcodes.OPCODE_DOWNLOAD_SDR_LOG);
-			txpacket = new Packet();
+			replyPacket = new Packet();
 
 			switch(Span)
 			{
 				case EDownloadSpans.SINCE_LAST:
-					logSendPacket.AddData(b);
-					logSendPacket.AddData(b);
+					logSendPacket.AddData(timeFilter);
+					logSendPacket.AddData(timeFilter);
 					logSendPacket.AddBool(true);
 					break;
 				case EDownloadSpans.START_TIME_TO_END_TIME:
@@ -246,17 +243,17 @@ namespace Garvevex.SDRComm
 					break;
 				case EDownloadSpans.START_TIME_TO_END_LOG:
 					logSendPacket.AddTime(StartTime);
-					logSendPacket.AddData(b);
+					logSendPacket.AddData(timeFilter);
 					logSendPacket.AddBool(false);
 					break;
 				case EDownloadSpans.START_LOG_TO_END_TIME:
-					logSendPacket.AddData(b);
+					logSendPacket.AddData(timeFilter);
 					logSendPacket.AddTime(EndTime);
 					logSendPacket.AddBool(false);
 					break;
 				default:
-					logSendPacket.AddData(b);
-					logSendPacket.AddData(b);
+					logSendPacket.AddData(timeFilter);
+					logSendPacket.AddData(timeFilter);
 					logSendPacket.AddBool(false);
 					break;
 			}
@@ -265,7 +262,7 @@ namespace Garvevex.SDRComm
 			logSendPacket.AddINT32((int)Garvevex.SerialComm.BaudRates.CBR_115200);
 			logSendPacket.AddBool(RealDownload);
 
-			if(port.Send(logSendPacket, txpacket))
+			if(port.Send(logSendPacket, replyPacket))
 			{
 				uint origReadIntTimeout, origReadToMulti, origReadToConst;
 				BaudRates origBaudRate;
@@ -281,7 +278,7 @@ namespace Garvevex.SDRComm
 				// Save old baud rate that we are communicating at and switch to
 				// the new baud rate
 				origBaudRate = port.DetailedSettings.BasicSettings.BaudRate;
-				port.SetBaudRate((BaudRates)txpacket.GetINT32(0));
+				port.SetBaudRate((BaudRates)replyPacket.GetINT32(0));
 
 				// Assign the output filename and download the file that will be ready and waiting
 				// from the device

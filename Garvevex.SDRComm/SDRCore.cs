@@ -77,7 +77,7 @@ namespace Garvevex.SDRComm
 		{
 			get
 			{
-				return portName == "TCP/IP" ? false : true;
+				return portName != "TCP/IP";
 			}
 		}
 
@@ -540,14 +540,14 @@ namespace Garvevex.SDRComm
 		{
 			byte b;
 
-			int endTime = Environment.TickCount;
+			int startTime = Environment.TickCount;
 			port.FlushInput();
-			while(Environment.TickCount - endTime < 5000)
+			while(Environment.TickCount - startTime < 5000)
 			{
 				port.Write( 27 );
 				
 				Thread.Sleep( 500 );
-				while (port.Read(out b) && Environment.TickCount - endTime < 5000)
+				while (port.Read(out b) && Environment.TickCount - startTime < 5000)
 				{  
 					if(b == 67)
 					{

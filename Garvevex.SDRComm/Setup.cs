@@ -255,8 +255,8 @@ namespace Garvevex.SDRComm
 		public bool DischargeCalcEnabled {get {lock(this) {return enableDischarge;}} set {lock(this) {enableDischarge=value;}}}
 		public Garvevex.SDRComm.EDischargeEquations DischargeEquation {get {lock(this) {return (Garvevex.SDRComm.EDischargeEquations)dischargeEquation;}} set {lock(this) {dischargeEquation=(byte)value;}}}
 		public int ParshallFlumeWidth {get {lock(this) {return parshallFlumeThroatWidthInches;}} set {lock(this) {parshallFlumeThroatWidthInches=(ushort)value;}}}
-		public float DischargeCoefficientA {get {lock(this) {return dischargeCoefficientA;}} set {lock(this) {dischargeCoefficientA=(float)value;}}}
-		public float DischargeCoefficientB {get {lock(this) {return dischargeCoefficientB;}} set {lock(this) {dischargeCoefficientB=(float)value;}}}
+		public float DischargeCoefficientA {get {lock(this) {return dischargeCoefficientA;}} set {lock(this) {dischargeCoefficientA=value;}}}
+		public float DischargeCoefficientB {get {lock(this) {return dischargeCoefficientB;}} set {lock(this) {dischargeCoefficientB=value;}}}
 		public float GaugeHeightShift {get {lock(this) {return gaugeHeightShift;}} set {lock(this) {gaugeHeightShift=value;}}}
 		public float WeirCoefficient {get {lock(this) {return weirCoefficient;}} set {lock(this) {weirCoefficient=value;}}}
 
@@ -303,7 +303,7 @@ namespace Garvevex.SDRComm
 		}
 		public float TargetLevel {get {lock(this) {return targetLevel;}} set {lock(this) {targetLevel=value;}}}
 		public float TargetDischarge {get {lock(this) {return targetDischarge;}} set {lock(this) {targetDischarge=value;}}}
-		public byte StartupGateHeight {get {lock(this) {return startupGateHeight;}} set {lock(this) {startupGateHeight=(byte)value;}}}
+		public byte StartupGateHeight {get {lock(this) {return startupGateHeight;}} set {lock(this) {startupGateHeight=value;}}}
 		public Garvevex.SDRComm.EGateControlFailureActions GateControlFailureAction {get {lock(this) {return(Garvevex.SDRComm.EGateControlFailureActions)gateControlFailureAction;}} set {lock(this) {gateControlFailureAction=(ushort)value;}}}
 		public byte SDISensorParam {get {lock(this) {return sdiSensorParam;}} set {lock(this) {sdiSensorParam=value;}}}
 		public int SensorAveragingTime {get {lock(this) {return sensorAveragingTime;}} set {lock(this) {sensorAveragingTime=value;}}}
@@ -339,9 +339,9 @@ namespace Garvevex.SDRComm
 		public char SDISensorAddress2 {get {lock(this) {return Convert.ToChar(sdiSensorAddress2);}} set {lock(this) {sdiSensorAddress2=Convert.ToByte(value);}}}
 		public bool RepeatDaily {get {lock(this) {return repeatDaily;}} set {lock(this) {repeatDaily=value;}}}
 		public bool FixedGateArea {get {lock(this) {return fixedGateArea;}} set {lock(this) {fixedGateArea=value;}}}
-		public Garvevex.SDRComm.ERatingTableTypes RatingTableType { get { lock(this) { return (Garvevex.SDRComm.ERatingTableTypes)ratingTableType; } } set { lock(this) { ratingTableType = (byte)(ushort)value; } } }
-		public float WheelCircumference1 { get { lock(this) { return wheelCircumference1; } } set { lock(this) { wheelCircumference1 = (float)value; } } }
-		public float WheelCircumference2 { get { lock(this) { return wheelCircumference2; } } set { lock(this) { wheelCircumference2 = (float)value; } } }
+		public Garvevex.SDRComm.ERatingTableTypes RatingTableType { get { lock(this) { return (Garvevex.SDRComm.ERatingTableTypes)ratingTableType; } } set { lock(this) { ratingTableType = (byte)value; } } }
+		public float WheelCircumference1 { get { lock(this) { return wheelCircumference1; } } set { lock(this) { wheelCircumference1 = value; } } }
+		public float WheelCircumference2 { get { lock(this) { return wheelCircumference2; } } set { lock(this) { wheelCircumference2 = value; } } }
 
 		/// <summary>
 		/// sets the values in the setup class from data in a SCP packet
@@ -487,7 +487,7 @@ namespace Garvevex.SDRComm
 						}
 					}
 
-					if (version>36)
+					if (version>defaultEEPROMVersion)
 						throw new NewerSetupException(version.ToString());
 				}	
 				catch (Garvevex.SCP.PacketIndexException) 

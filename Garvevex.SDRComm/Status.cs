@@ -169,7 +169,7 @@ namespace Garvevex.SDRComm
 
                 lock (this)
                 {
-                    i = (int)batteryLife;
+                    i = batteryLife;
                 }
 
                 return i;
