@@ -374,55 +374,55 @@ namespace Dratalin.GI
 
         protected Image CreateSymbolBitmap( Symbol symbol, Color backColor )
         {
-            int len = 8, len2 = 8;
+            int width = 8, height = 8;
             if( symbol == Symbol.Square )
             {
-                len = 5;
-                len2 = 5;
+                width = 5;
+                height = 5;
             }
             if( symbol == Symbol.Circle )
             {
-                len = 7;
-                len2 = 7;
+                width = 7;
+                height = 7;
             }
-            Bitmap bitmap = new Bitmap( len, len2 );
+            Bitmap bitmap = new Bitmap( width, height );
             Graphics graphics = Graphics.FromImage( bitmap );
             {
                 SolidBrush brush = new SolidBrush( backColor );
-                graphics.FillRectangle( brush, 0, 0, len, len2 );	
+                graphics.FillRectangle( brush, 0, 0, width, height );	
                 brush.Color = m_color;
                 switch( symbol )
                 {
                     case Symbol.Circle:
-                        graphics.FillEllipse( brush, 0, 0, len, len2 );
+                        graphics.FillEllipse( brush, 0, 0, width, height );
                         break;
                     case Symbol.Diamond:
-                        Point[] p1 = {
-                                                     new Point( len/2, 0 ),
-                                                     new Point( len-1, len2/2 ),
-                                                     new Point( len/2, len2-1 ),
-                                                     new Point( 0, len2/2 ) 
+                        Point[] diamond = {
+                                                     new Point( width/2, 0 ),
+                                                     new Point( width-1, height/2 ),
+                                                     new Point( width/2, height-1 ),
+                                                     new Point( 0, height/2 ) 
                                                  };
-                        graphics.FillPolygon( brush, p1 );
+                        graphics.FillPolygon( brush, diamond );
                         break;
                     case Symbol.InvertedTriangle:
-                        Point[] p2 = {
+                        Point[] invertedTriangle = {
                                          new Point( 0, 0 ),
-                                         new Point( len-1, 0 ),
-                                         new Point( len/2, len2-1 )
+                                         new Point( width-1, 0 ),
+                                         new Point( width/2, height-1 )
                                      };
-                        graphics.FillPolygon( brush, p2 );
+                        graphics.FillPolygon( brush, invertedTriangle );
                         break;
                     case Symbol.Square:
-                        graphics.FillRectangle( brush, 0, 0, len, len2 );
+                        graphics.FillRectangle( brush, 0, 0, width, height );
                         break;
                     case Symbol.Triangle:
-                        Point[] p3 = {
-                                                     new Point( len/2, 0 ),
-                                                     new Point( len-1, len2-1 ),
-                                                     new Point( 0, len2-1 ) 
+                        Point[] triangle = {
+                                                     new Point( width/2, 0 ),
+                                                     new Point( width-1, height-1 ),
+                                                     new Point( 0, height-1 ) 
                                                  };
-                        graphics.FillPolygon( brush, p3 );
+                        graphics.FillPolygon( brush, triangle );
                         break;
                 }
                 brush.Dispose();

@@ -71,7 +71,7 @@ namespace Dratalin.GI{
       if(m_bVisible && m_text != String.Empty){
         SolidBrush b = new SolidBrush(m_color);
         SizeF sz = g.MeasureString(m_text, m_font);
-        float x = rc.X + ((float)(rc.Width - sz.Width) /2.0f);
+        float x = rc.X + ((rc.Width - sz.Width) /2.0f);
         g.DrawString(m_text, m_font, b, x, rc.Y);
         b.Dispose();
         rc.Y += (int)sz.Height;

@@ -153,7 +153,7 @@ namespace Dratalin.GI{
               Windows.CreateDIBSection(hdcSelf, dibits, 
                                              (uint)Windows.DIBColors.DIB_RGB_COLORS, 
                                              &outbits, 
-                                             (IntPtr)(Int32)0, 0);
+                                             IntPtr.Zero, 0);
 
             // select into the DC
             IntPtr oldBmp = Windows.SelectObject(hMemDC, hdib);

@@ -106,7 +106,7 @@ namespace Dratalin.GI
 			float yVal = rc.Top;
 			float yAdd = (float)(rc.Bottom - rc.Top)/(float)nCountTot;
 			float xFrom = rc.X + width + 2;
-			float xTo = (float) xFrom+nTickLabelHeight/2;
+			float xTo = xFrom+nTickLabelHeight/2;
 
 			Pen pMin = new Pen(m_minorTickColor);	
 			// Draw the tick marks
@@ -250,7 +250,7 @@ namespace Dratalin.GI
 			float yVal = rc.Top;
 			float yAdd = (float)(rc.Bottom - rc.Top)/(float)nCountTot;
 			float xFrom = (float)rc.X + nTickLabelHeight/2 +1;
-			float xTo = (float) xFrom+nTickLabelHeight/2;
+			float xTo = xFrom+nTickLabelHeight/2;
 
 			Pen pMin = new Pen(m_minorTickColor);	
 			// Draw the tick marks

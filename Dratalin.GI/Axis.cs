@@ -799,14 +799,7 @@ namespace Dratalin.GI
 						val = System.Math.Log10(m_minValue);
 						double rounded = System.Math.Floor(System.Math.Round(val, 10));
 					
-						if(val != rounded)
-						{
-							m_minValue = System.Math.Pow(10, rounded);
-						}
-						else
-						{
-							m_minValue = System.Math.Pow(10, rounded);
-						}
+						m_minValue = System.Math.Pow(10, rounded);
 					}
 					else
 					{
@@ -1047,7 +1040,7 @@ namespace Dratalin.GI
 
 		// Draw the tick labels centered between the major ticks
 		protected void DrawCustomLabels(Graphics g, Rectangle rc,
-			int majTics, int minTics, int fontHeight, float labelWidth)
+			int majTics, int ticCount, int fontHeight, float labelWidth)
 		{
 			float tLeft = (float)(rc.Right - rc.Left) / (majTics);
 			float bottom = (float)rc.Bottom - fontHeight;
